@@ -35,11 +35,11 @@ namespace QuavoNor
 
         public void Play()
         {
-			if (null == this._particle) {
+			if (null == this.particle) {
 				return;
 			}
 
-            this._particle.Play();
+            this.particle.Play();
         }
 
         public void Stop()

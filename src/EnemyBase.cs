@@ -962,7 +962,7 @@ namespace QuavoNor
 		public void StartQuickEntry()
 		{
 			// １個後ろに設定
-			transform.AddLocalPositionZ( -GameParam.Entity.EnemyMoveLength );
+			transform.AddLocalPositionZ( GameParam.Entity.EnemyMoveLength );
 
 			ChangePhase( PHASE_ENTRY );
 		}

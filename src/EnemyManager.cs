@@ -417,9 +417,9 @@ namespace QuavoNor
             int posZ = 0;
 
             // While any boss is still alive, the spawn is put off and the reservation stays on.
-            foreach (EnemyBase enemy in this.enemyList)
+            foreach (EnemyBase e in this.enemyList)
             {
-                if (enemy.enemyType != EnemyType.BossZombie)
+                if (e.enemyType != EnemyType.BossZombie)
                 {
                     continue;
                 }

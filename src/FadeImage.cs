@@ -10,6 +10,7 @@ public class FadeImage : Graphic, IFade
 
     public void UpdateMaskCutout(float range)
 	{
+		this.Range = range;
 		this.enabled = true;
 
         // The shader receives the inverse, so range 1 sends 0 and 0.25 sends 0.75.

@@ -18,6 +18,7 @@ public class FadeUI : MonoBehaviour, IFade
 
     public void UpdateMaskCutout(float range)
 	{
+        this.Range = range;
         // Rangeに応じて円状Alphaのマスクを作成,RenderTextureに格納
         this.mat.SetFloat("_Range", range);
         // The mask is redrawn into rt on every call.

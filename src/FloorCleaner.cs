@@ -142,7 +142,7 @@ namespace QuavoNor
 				value *= clearPaintParam;
 				// スキップ中は負荷を下げるために一定フレーム毎にしか更新しない
 				// ただしtimerが0の場合は必ず更新する
-				if ( 0 >= skipCount || 0f >= timer )
+				if ( 0 > skipCount || 0f >= timer )
 				{
 					// With clearSkip 1 the blend runs every other fixed step.
 					skipCount = clearSkip;

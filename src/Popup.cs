@@ -39,7 +39,7 @@ namespace QuavoNor
 			// entry that Open would dereference.
 			popupDataList[(int)PopupType.AdBonus] = 		new PopupData(PopupType.AdBonus,			ButtonPattern.OK,	true, false, message, 	MsgSystem.Label.PopupAdBonus);
 			popupDataList[(int)PopupType.AdBonusFailed] = 	new PopupData(PopupType.AdBonusFailed,		ButtonPattern.OK,	true, true, message, 	MsgSystem.Label.PopupAdBonusFailed);
-			popupDataList[(int)PopupType.BonusCoin] =		new PopupData(PopupType.BonusCoin,			ButtonPattern.OK,	true, true, message, 	MsgSystem.Label.PopupBonusCoin);
+			popupDataList[(int)PopupType.BonusCoin] =		new PopupData(PopupType.BonusCoin,			ButtonPattern.OK,	true, false, message, 	MsgSystem.Label.PopupBonusCoin);
 			popupDataList[(int)PopupType.LoginBonus] = 		new PopupData(PopupType.LoginBonus,			ButtonPattern.OK,	true, false, message, 	MsgSystem.Label.PopupLoginBonus);
 			popupDataList[(int)PopupType.Continue] = 		new PopupData(PopupType.Continue,			ButtonPattern.YesNo,false, false, message, 	MsgSystem.Label.PopupContinue);
 			// The stored Type is Continue, but the row is looked up by index, so the ContinueNoAd

@@ -279,8 +279,8 @@ namespace QuavoNor
                 yield return null;
             }
 
-            continueModule.YesButton.enabled = true;
-            continueModule.NoButton.enabled = true;
+            continueModule.YesButton.enabled = false;
+            continueModule.NoButton.enabled = false;
             continueModule.YesButton.onClick.RemoveAllListeners();
             continueModule.NoButton.onClick.RemoveAllListeners();
         }

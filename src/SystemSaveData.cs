@@ -80,6 +80,7 @@ public class SystemSaveData : SaveDataFormatBase {
 		Reboot = false;
 		RebootDate = 0;
 		GoldInterval = 0;
+		HighScore = 0;
 		HighCombo = 0;
 		ReviewFlag = false;
 		ReviewCount = 0;

@@ -35,16 +35,14 @@ namespace QuavoNor
 
             this.AddNormal.onClick.AddListener(() =>
             {
-                // Not used; the placement below uses the count after adding.
                 int currentIndex = this.normalList.Count;
                 var bullet = SingletonBaseBehaviour<ObjectPool>.Instance.GetGameObject(this.normalZombiePrefab.gameObject,
                     Vector3.zero, this.normalZombiePrefab.transform.rotation);
                 EnemyBase eb = bullet.GetComponent<EnemyBase>();
                 this.normalList.Add(eb);
 
-                // Eight columns per row. The Nth zombie goes to column N % 8, row N / 8 + 1, e.g.
-                // the 8th goes to column 0, row 2.
-                this.setEnemyGridIndex(eb, this.normalList.Count % 8, (this.normalList.Count / 8) + 1);
+                // Eight columns per row. The Nth zombie (from 0) goes to column N % 8, row N / 8 + 1.
+                this.setEnemyGridIndex(eb, currentIndex % 8, (currentIndex / 8) + 1);
                 this.CountText.text = this.normalList.Count.ToString();
             });
 

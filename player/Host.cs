@@ -1,0 +1,216 @@
+// The engine host's part, headless: options, the first scene, the frame loop and the typed
+// commands that stand in for the screen, the touch panel and the back key.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class Host
+{
+    public const int FramesPerSecond = 60;
+
+    public string FirstScene { get; private set; } = "Logo";
+    public string DataPath { get; private set; }
+    public int? Seed { get; private set; }
+    public SystemLanguage Language { get; private set; } = SystemLanguage.Japanese;
+    public RuntimePlatform Platform { get; private set; } = RuntimePlatform.Android;
+
+    /// <summary>True once `quit` was typed or the game called Application.Quit.</summary>
+    public bool HasQuit { get { return quitTyped || Engine.HasQuit; } }
+    bool quitTyped;
+
+    public const string Usage =
+        "usage: dotnet run --project player -- [--scene NAME] [--data DIR] [--seed N] [--language NAME] [--platform NAME]";
+
+    /// <summary>Parses the options, sets the engine's application settings and registers the scenes.</summary>
+    public Host(string[] args)
+    {
+        DataPath = Path.Combine(Directory.GetCurrentDirectory(), "playerdata");
+        for (int i = 0; i < args.Length; i++)
+        {
+            string opt = args[i];
+            if (i + 1 >= args.Length) throw new ArgumentException("missing value for " + opt + "\n" + Usage);
+            string val = args[++i];
+            switch (opt)
+            {
+                case "--scene": FirstScene = val; break;
+                case "--data": DataPath = Path.GetFullPath(val); break;
+                case "--seed": Seed = int.Parse(val, CultureInfo.InvariantCulture); break;
+                case "--language": Language = Enum.Parse<SystemLanguage>(val, true); break;
+                case "--platform": Platform = Enum.Parse<RuntimePlatform>(val, true); break;
+                default: throw new ArgumentException("unknown option " + opt + "\n" + Usage);
+            }
+        }
+        if (!Scenes.Names.Contains(FirstScene))
+            throw new ArgumentException("unknown scene " + FirstScene + " (scenes: " + string.Join(", ", Scenes.Names) + ")");
+
+        Directory.CreateDirectory(DataPath);
+        Application.persistentDataPath = DataPath;
+        Application.temporaryCachePath = Path.Combine(DataPath, "cache");
+        Directory.CreateDirectory(Application.temporaryCachePath);
+        Application.systemLanguage = Language;
+        Application.platform = Platform;
+        if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+
+        Scenes.Register();
+    }
+
+    /// <summary>Loads the first scene, as the engine does at launch.</summary>
+    public void Start()
+    {
+        SceneManager.LoadScene(FirstScene, LoadSceneMode.Additive);
+    }
+
+    /// <summary>Runs one typed command; false once the player has quit.</summary>
+    public bool Run(string command)
+    {
+        if (HasQuit) return false;
+        string line = command.Trim();
+        if (line.Length == 0 || line.StartsWith("#")) return true;
+        Engine.Print("> " + line);
+        string[] parts = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
+        string verb = parts[0].ToLowerInvariant();
+        string rest = parts.Length > 1 ? parts[1].Trim() : "";
+        try
+        {
+            switch (verb)
+            {
+                case "wait": Wait(Number(rest)); break;
+                case "click": Click(Unquote(rest)); break;
+                case "gui": GUI.Press(Unquote(rest)); Frames(1); break;
+                case "touch": Input.Touch(Point(rest)); Frames(1); break;
+                case "drag": Input.Drag(Point(rest)); Frames(1); break;
+                case "release": Input.Release(); Frames(1); break;
+                case "key":
+                    if (rest != "back" && rest != "escape") { Engine.Print("unknown key: " + rest + " (keys: back)"); break; }
+                    Input.PressKey(KeyCode.Escape); Frames(1); break;
+                case "show": Show(); break;
+                case "quit": quitTyped = true; break;
+                default:
+                    Engine.Print("unknown command: " + verb + " (commands: wait, click, gui, touch, drag, release, key back, show, quit)");
+                    break;
+            }
+        }
+        catch (FormatException)
+        {
+            Engine.Print("bad arguments: " + line);
+        }
+        catch (Exception e)
+        {
+            // The engine logs a script's exception and goes on; so does the player.
+            Engine.Print("exception: " + e);
+        }
+        return !HasQuit;
+    }
+
+    /// <summary>Runs frames for the given seconds (60 a second), stopping early if the game quits.</summary>
+    public void Wait(float seconds)
+    {
+        Frames(Math.Max(1, (int)Math.Round(seconds * FramesPerSecond)));
+    }
+
+    public void Frames(int count)
+    {
+        for (int i = 0; i < count && !Engine.HasQuit; i++) Engine.Frame();
+    }
+
+    // ---- click: the event system's part --------------------------------------------------
+
+    /// <summary>Presses the clickable Button, or flips the Toggle, named name (or path A/B).</summary>
+    public void Click(string name)
+    {
+        Selectable target = UnityEngine.Object.FindObjectsOfType<Button>().Cast<Selectable>()
+            .Concat(UnityEngine.Object.FindObjectsOfType<Toggle>())
+            .FirstOrDefault(s => Matches(s.gameObject, name) && Clickable(s));
+        if (target == null)
+        {
+            Engine.Print("nothing clickable named " + name);
+            return;
+        }
+        if (target is Button b) b.onClick.Invoke();
+        else if (target is Toggle t) t.isOn = !t.isOn;
+        Frames(1);
+    }
+
+    static bool Matches(GameObject go, string name)
+    {
+        if (!name.Contains("/")) return go.name == name;
+        string path = PathOf(go);
+        return path == name || path.EndsWith("/" + name);
+    }
+
+    static bool Clickable(Selectable s)
+    {
+        return s.gameObject.activeInHierarchy && s.enabled && s.interactable && !Hidden(s.transform, true);
+    }
+
+    /// <summary>True when a parent Canvas is disabled (or, for clicks, a CanvasGroup blocks raycasts).</summary>
+    static bool Hidden(Transform t, bool forClick)
+    {
+        for (; t != null; t = t.parent)
+        {
+            var canvas = t.GetComponent<Canvas>();
+            if (canvas != null && !canvas.enabled) return true;
+            var group = t.GetComponent<CanvasGroup>();
+            if (forClick && group != null && !group.blocksRaycasts) return true;
+        }
+        return false;
+    }
+
+    static string PathOf(GameObject go)
+    {
+        string path = go.name;
+        for (Transform t = go.transform.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        return path;
+    }
+
+    // ---- show: what the screen holds -------------------------------------------------------
+
+    /// <summary>Prints the loaded scenes, the active texts, buttons and toggles.</summary>
+    public void Show()
+    {
+        var scenes = new List<string>();
+        for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Add(SceneManager.GetSceneAt(i).name);
+        Engine.Print("scenes: " + string.Join(", ", scenes));
+
+        var texts = UnityEngine.Object.FindObjectsOfType<Text>()
+            .Where(t => t.enabled && t.gameObject.activeInHierarchy && !Hidden(t.transform, false)).ToList();
+        var buttons = UnityEngine.Object.FindObjectsOfType<Button>()
+            .Where(b => b.gameObject.activeInHierarchy && !Hidden(b.transform, false)).ToList();
+        var toggles = UnityEngine.Object.FindObjectsOfType<Toggle>()
+            .Where(t => t.gameObject.activeInHierarchy && !Hidden(t.transform, false)).ToList();
+        var shown = texts.Select(t => t.gameObject).Concat(buttons.Select(b => b.gameObject)).Concat(toggles.Select(t => t.gameObject)).ToList();
+        Func<GameObject, string> label = go => shown.Count(o => o.name == go.name) > 1 ? PathOf(go) : go.name;
+
+        foreach (var t in texts) Engine.Print("text " + label(t.gameObject) + ": " + t.text);
+        foreach (var b in buttons)
+            Engine.Print("button " + label(b.gameObject) + (!b.enabled ? " (disabled)" : !b.interactable ? " (not interactable)" : ""));
+        foreach (var t in toggles)
+            Engine.Print("toggle " + label(t.gameObject) + ": " + (t.isOn ? "on" : "off") + (!t.enabled || !t.interactable ? " (not interactable)" : ""));
+    }
+
+    // ---- argument helpers ------------------------------------------------------------------
+
+    static float Number(string s)
+    {
+        return float.Parse(s, NumberStyles.Float, CultureInfo.InvariantCulture);
+    }
+
+    static Vector2 Point(string s)
+    {
+        string[] xy = s.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (xy.Length != 2) throw new FormatException();
+        return new Vector2(Number(xy[0]), Number(xy[1]));
+    }
+
+    static string Unquote(string s)
+    {
+        if (s.Length >= 2 && (s[0] == '"' || s[0] == '\'') && s[s.Length - 1] == s[0]) return s.Substring(1, s.Length - 2);
+        return s;
+    }
+}

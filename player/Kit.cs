@@ -1,0 +1,151 @@
+// The player's scene-building kit: what the engine's editor and scene files do for a real build.
+// Scene builders create GameObjects, add the game's components and set their serialized fields
+// through reflection (as the engine does when it loads scene data), and make blank UI pieces,
+// silent audio clips and plain animator controllers.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using QuavoNor;
+
+public static class Kit
+{
+    /// <summary>A GameObject with a plain Transform, under parent if given.</summary>
+    public static GameObject Obj(string name, Transform parent = null)
+    {
+        var go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>A GameObject with a RectTransform (a UI element), under parent if given.</summary>
+    public static GameObject UI(string name, Transform parent = null)
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        return go;
+    }
+
+    /// <summary>AddComponent, then the serialized fields by name.</summary>
+    public static T Add<T>(GameObject go, params (string field, object value)[] fields) where T : Component
+    {
+        T c = go.AddComponent<T>();
+        foreach (var (field, value) in fields) Set(c, field, value);
+        return c;
+    }
+
+    /// <summary>
+    /// Sets a field (public or private, declared on the type or any base class) or a settable
+    /// property, converting numbers, enum names and lists to the field's type.
+    /// </summary>
+    public static void Set(object target, string field, object value)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, flags);
+            if (f != null) { f.SetValue(target, Convert(value, f.FieldType)); return; }
+            PropertyInfo p = t.GetProperty(field, flags);
+            if (p != null && p.CanWrite) { p.SetValue(target, Convert(value, p.PropertyType)); return; }
+        }
+        throw new MissingFieldException(target.GetType().Name, field);
+    }
+
+    static object Convert(object value, Type type)
+    {
+        if (value == null || type.IsInstanceOfType(value)) return value;
+        if (type.IsEnum) return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
+        if (type.IsArray && value is IList list)
+        {
+            Array a = Array.CreateInstance(type.GetElementType(), list.Count);
+            for (int i = 0; i < list.Count; i++) a.SetValue(Convert(list[i], type.GetElementType()), i);
+            return a;
+        }
+        if (value is IConvertible) return System.Convert.ChangeType(value, type);
+        return value;
+    }
+
+    // ---- small UI pieces --------------------------------------------------------------
+
+    /// <summary>A screen-space Canvas with a CanvasScaler (a UI root).</summary>
+    public static Canvas Canvas(string name, Transform parent = null)
+    {
+        var go = UI(name, parent);
+        var canvas = go.AddComponent<Canvas>();
+        go.AddComponent<CanvasScaler>();
+        return canvas;
+    }
+
+    /// <summary>A blank UI Image (placeholder art).</summary>
+    public static Image Image(string name, Transform parent)
+    {
+        return UI(name, parent).AddComponent<Image>();
+    }
+
+    /// <summary>A UI Text.</summary>
+    public static Text Text(string name, Transform parent, string text = "")
+    {
+        var t = UI(name, parent).AddComponent<Text>();
+        t.text = text;
+        return t;
+    }
+
+    /// <summary>A UI Button on a blank Image; a label Text child named "Label" when label is given.</summary>
+    public static Button Button(string name, Transform parent, string label = null)
+    {
+        var go = UI(name, parent);
+        go.AddComponent<Image>();
+        var b = go.AddComponent<Button>();
+        if (label != null) Text("Label", go.transform, label);
+        return b;
+    }
+
+    /// <summary>A UI Toggle on a blank Image.</summary>
+    public static Toggle Toggle(string name, Transform parent, bool isOn = false)
+    {
+        var go = UI(name, parent);
+        go.AddComponent<Image>();
+        var t = go.AddComponent<Toggle>();
+        t.isOn = isOn;
+        return t;
+    }
+
+    /// <summary>A silent clip of the given length (placeholder audio).</summary>
+    public static AudioClip Clip(string name, float seconds = 1f)
+    {
+        const int rate = 44100;
+        return AudioClip.Create(name, Math.Max(1, (int)(seconds * rate)), 1, rate, false);
+    }
+
+    /// <summary>
+    /// The window controller the game's popups and windows share: int parameter param
+    /// (0 hide, 1 in, 2 out); states Hide (default) -> In when param is 1 -> Idle at exit time
+    /// -> Out when param is 2 -> Hide at exit time. In, Idle and Out each carry a
+    /// CommonAnimationState whose state field names the state, so the exit of Out reaches the
+    /// window (which then hides itself).
+    /// </summary>
+    public static RuntimeAnimatorController WindowController(string param = "State", float inTime = 0.25f, float outTime = 0.25f)
+    {
+        var c = new RuntimeAnimatorController();
+        c.AddParameter(param, AnimatorControllerParameterType.Int);
+        c.AddState("Hide", 1f, true);
+        c.AddState("In", inTime, false, State(QuavoNor.AnimationState.In));
+        c.AddState("Idle", 1f, true, State(QuavoNor.AnimationState.Idle));
+        c.AddState("Out", outTime, false, State(QuavoNor.AnimationState.Out));
+        c.AddTransition("Hide", "In", false, AnimatorCondition.Int(param, 1));
+        c.AddTransition("In", "Idle", true);
+        c.AddTransition("Idle", "Out", false, AnimatorCondition.Int(param, 2));
+        c.AddTransition("Out", "Hide", true);
+        return c;
+    }
+
+    /// <summary>A CommonAnimationState behaviour for the given state.</summary>
+    public static CommonAnimationState State(QuavoNor.AnimationState state)
+    {
+        var s = new CommonAnimationState();
+        s.state = state;
+        return s;
+    }
+}

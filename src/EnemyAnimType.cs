@@ -1,0 +1,10 @@
+namespace QuavoNor
+{
+	/// <summary>
+	/// 敵アニメーションの種類 (EnemyAnimationState.Anim).
+	/// </summary>
+	public enum EnemyAnimType
+	{
+		Dead,
+	}
+}

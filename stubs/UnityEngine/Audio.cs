@@ -1,0 +1,72 @@
+// Stand-in for the Unity engine (UnityEngine.AudioSource, AudioClip): nothing is heard. A source "plays" its clip
+// for clip.length seconds of clip time (advanced at pitch speed, so length / pitch real seconds) unless it loops;
+// each start prints `sound: <clip name>` through Engine.Print. Clips are silent (AudioClip.Create).
+using System;
+
+namespace UnityEngine
+{
+    public sealed class AudioClip : Object
+    {
+        private AudioClip() { }
+
+        public float length { get; private set; }
+
+        /// <summary>A silent clip of lengthSamples / frequency seconds.</summary>
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+        }
+    }
+
+    public sealed class AudioSource : Behaviour
+    {
+        [NonSerialized] private bool playing;
+        [NonSerialized] private float delay;      // seconds left before a PlayDelayed start
+        [NonSerialized] private float position;   // seconds of clip time played
+
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1f;
+        public float pitch { get; set; } = 1f;
+        public float panStereo { get; set; }
+        public bool loop { get; set; }
+        public bool mute { get; set; }
+
+        /// <summary>True from Play (or PlayDelayed) until the clip ends or Stop.</summary>
+        public bool isPlaying { get { return playing; } }
+
+        public void Play() { PlayDelayed(0f); }
+
+        public void PlayDelayed(float delay)
+        {
+            if (clip == null) return;
+            playing = true;
+            position = 0f;
+            this.delay = delay;
+            if (delay <= 0f) Engine.Print("sound: " + clip.name);
+        }
+
+        public void Stop() { playing = false; }
+
+        private void OnDisable() { playing = false; }
+
+        private void Update()
+        {
+            if (!playing || clip == null) return;
+            float dt = Time.unscaledDeltaTime;   // audio does not follow timeScale
+            if (delay > 0f)
+            {
+                delay -= dt;
+                if (delay > 0f) return;
+                Engine.Print("sound: " + clip.name);
+                dt = -delay;
+                delay = 0f;
+            }
+            position += dt * Math.Abs(pitch);
+            if (position >= clip.length)
+            {
+                if (loop) position = clip.length > 0f ? position % clip.length : 0f;
+                else playing = false;
+            }
+        }
+    }
+}
