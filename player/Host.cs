@@ -41,8 +41,8 @@ public class Host
                 case "--scene": FirstScene = val; break;
                 case "--data": DataPath = Path.GetFullPath(val); break;
                 case "--seed": Seed = int.Parse(val, CultureInfo.InvariantCulture); break;
-                case "--language": Language = Enum.Parse<SystemLanguage>(val, true); break;
-                case "--platform": Platform = Enum.Parse<RuntimePlatform>(val, true); break;
+                case "--language": Language = Parse<SystemLanguage>(opt, val); break;
+                case "--platform": Platform = Parse<RuntimePlatform>(opt, val); break;
                 default: throw new ArgumentException("unknown option " + opt + "\n" + Usage);
             }
         }
@@ -58,6 +58,14 @@ public class Host
         if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
 
         Scenes.Register();
+    }
+
+    static T Parse<T>(string opt, string val) where T : struct
+    {
+        T result;
+        if (!Enum.TryParse(val, true, out result) || int.TryParse(val, out _))
+            throw new ArgumentException("unknown " + opt + " " + val + " (one of: " + string.Join(", ", Enum.GetNames(typeof(T))) + ")");
+        return result;
     }
 
     /// <summary>Loads the first scene, as the engine does at launch.</summary>
@@ -162,6 +170,19 @@ public class Host
         return false;
     }
 
+    /// <summary>The object's name, or as many of its parents' names as tell it apart from the others shown.</summary>
+    static string ShortPath(GameObject go, List<GameObject> shown)
+    {
+        string path = go.name;
+        Transform t = go.transform.parent;
+        while (t != null && shown.Any(o => o != go && (PathOf(o) == path || PathOf(o).EndsWith("/" + path))))
+        {
+            path = t.name + "/" + path;
+            t = t.parent;
+        }
+        return path;
+    }
+
     static string PathOf(GameObject go)
     {
         string path = go.name;
@@ -185,9 +206,9 @@ public class Host
         var toggles = UnityEngine.Object.FindObjectsOfType<Toggle>()
             .Where(t => t.gameObject.activeInHierarchy && !Hidden(t.transform, false)).ToList();
         var shown = texts.Select(t => t.gameObject).Concat(buttons.Select(b => b.gameObject)).Concat(toggles.Select(t => t.gameObject)).ToList();
-        Func<GameObject, string> label = go => shown.Count(o => o.name == go.name) > 1 ? PathOf(go) : go.name;
+        Func<GameObject, string> label = go => ShortPath(go, shown);
 
-        foreach (var t in texts) Engine.Print("text " + label(t.gameObject) + ": " + t.text);
+        foreach (var t in texts) Engine.Print("text " + label(t.gameObject) + ": " + t.text.Replace("\n", "\\n"));
         foreach (var b in buttons)
             Engine.Print("button " + label(b.gameObject) + (!b.enabled ? " (disabled)" : !b.interactable ? " (not interactable)" : ""));
         foreach (var t in toggles)

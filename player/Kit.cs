@@ -120,11 +120,11 @@ public static class Kit
     }
 
     /// <summary>
-    /// The window controller the game's popups and windows share: int parameter param
-    /// (0 hide, 1 in, 2 out); states Hide (default) -> In when param is 1 -> Idle at exit time
-    /// -> Out when param is 2 -> Hide at exit time. In, Idle and Out each carry a
-    /// CommonAnimationState whose state field names the state, so the exit of Out reaches the
-    /// window (which then hides itself).
+    /// The window controller the game's popups and windows share, int parameter param (0 hide,
+    /// 1 in, 2 out): Hide (default) -> In when param is 1 -> Idle at exit time -> Out when param
+    /// is 2 -> Closed at exit time (-> In again when param is 1). A close before the window has
+    /// begun to open goes Hide -> Out. In, Idle and Out each carry a CommonAnimationState whose
+    /// state field names the state, so the end of Out reaches the window (which then hides itself).
     /// </summary>
     public static RuntimeAnimatorController WindowController(string param = "State", float inTime = 0.25f, float outTime = 0.25f)
     {
@@ -134,10 +134,13 @@ public static class Kit
         c.AddState("In", inTime, false, State(QuavoNor.AnimationState.In));
         c.AddState("Idle", 1f, true, State(QuavoNor.AnimationState.Idle));
         c.AddState("Out", outTime, false, State(QuavoNor.AnimationState.Out));
+        c.AddState("Closed", 1f, true);
         c.AddTransition("Hide", "In", false, AnimatorCondition.Int(param, 1));
+        c.AddTransition("Hide", "Out", false, AnimatorCondition.Int(param, 2));
         c.AddTransition("In", "Idle", true);
         c.AddTransition("Idle", "Out", false, AnimatorCondition.Int(param, 2));
-        c.AddTransition("Out", "Hide", true);
+        c.AddTransition("Out", "Closed", true);
+        c.AddTransition("Closed", "In", false, AnimatorCondition.Int(param, 1));
         return c;
     }
 

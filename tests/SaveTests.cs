@@ -13,8 +13,8 @@ using Xunit;
 public class SaveTests
 {
     /// <summary>
-    /// SaveSystem is a plain singleton that loads its files when first used; it outlives
-    /// Engine.Reset, so a new run in this process starts it afresh.
+    /// SaveSystem is a plain singleton that reads its files when first used. Harness starts it afresh
+    /// for each run; a test that changes the files within one run restarts it here to read them again.
     /// </summary>
     static SaveSystem FreshSaveSystem()
     {
@@ -224,27 +224,25 @@ public class SaveTests
     }
 
     [Fact]
-    public void PhaseMachine_OnceCallOnTheFirstFrameOfEachNewPhase_TimerRestarts()
+    public void PhaseMachine_OnceCallOnTheFirstFrameOfEachNewPhase_SamePhaseGoesOn()
     {
         using (var h = new Harness("SaveTest"))
         {
             var probe = new GameObject("Probe").AddComponent<PhaseProbe>();
-            Engine.Frame();                     // phase 0 starts with a once-call
+            Engine.Frame();                     // phase 0 starts with its once-call
             Engine.Frame();
-            probe.Next = 1; Engine.Frame();     // changed during this frame's update
-            Engine.Frame();                     // ... seen on the next
+            probe.Next = 1; Engine.Frame();     // changed during this frame's update, seen on the next
+            Engine.Frame();
             Engine.Frame();
             float timer = probe.Timer;
-            probe.Next = 1; Engine.Frame();     // the same phase again: goes on
-            Assert.True(probe.Timer > timer);
+            probe.Next = 1; Engine.Frame();     // asking for the current phase: it goes on
             Engine.Frame();
+            Assert.True(probe.Timer > timer);
             probe.Next = 2; Engine.Frame();
             Engine.Frame();
 
-            Assert.Equal(new[] { "0 once", "0", "0", "1 once", "1", "1", "1", "2", "2 once" }.Take(8),
-                probe.Log.Take(8));
-            Assert.Equal("2 once", probe.Log[8]);
-            Assert.InRange(probe.Timer, 0f, 1.5f / 60f);
+            Assert.Equal(new[] { "0 once", "0", "0", "1 once", "1", "1", "1", "1", "2 once" }, probe.Log);
+            Assert.Equal(1f / 60f, probe.Timer, 4);
         }
     }
 

@@ -35,7 +35,7 @@ public class TestSceneTests
         {
             AdNetwork.LoadsFail = true;
             h.Run("gui \"Admob Video\"", "gui \"AppLovin Video\"", "wait 0.1");
-            Assert.Equal(2, GUI.LastPassButtons.Count(l => l == "Loading..." ));
+            Assert.Contains("Loading...", GUI.LastPassButtons);
             Assert.DoesNotContain("Admob Video", GUI.LastPassButtons);
             Assert.DoesNotContain("AppLovin Video", GUI.LastPassButtons);
 

@@ -60,21 +60,28 @@ public static class GameScene
         var wallR = Kit.Obj("WallObjectR", stageGo.transform);
         wallR.transform.localPosition = new Vector3(StageHalfWidth + 0.25f, 0.5f, 0f);
         GamePrefabs.Model(wallR, GamePrefabs.Mat("Wall", new Color(0.3f, 0.3f, 0.3f)));
+        // StageObject moves these four to z = 0 .. EnemyContinueBack on a continue, so they sit at
+        // z = 0 and carry their models as children.
         var back = Kit.Obj("BackObject", stageGo.transform);
-        back.transform.localPosition = new Vector3(0f, 0.5f, stageLength + 3.5f);
-        GamePrefabs.Model(back, GamePrefabs.Mat("Back", new Color(0.2f, 0.2f, 0.2f)));
+        var backModel = Kit.Obj("BackModel", back.transform);
+        backModel.transform.localPosition = new Vector3(0f, 0.5f, stageLength + 3.5f);
+        GamePrefabs.Model(backModel, GamePrefabs.Mat("Back", new Color(0.2f, 0.2f, 0.2f)));
 
-        // The floor: tag Floor, a solid box whose top is y = 0, the paintable InkCanvas and its cleaner.
+        // The floor: the base floor model (moved back on a continue) and, on it, the paint layer
+        // for blood and ball trails: tag Floor, a solid box whose top is y = 0, the paintable
+        // InkCanvas and its cleaner. StageObject turns the paint layer off when blood paint is off.
         var floor = Kit.Obj("FloorObject", stageGo.transform);
-        floor.tag = "Floor";
-        floor.layer = GamePrefabs.LayerFloor;
-        var floorMat = GamePrefabs.Mat("Floor", new Color(0.45f, 0.4f, 0.35f));
-        GamePrefabs.Model(floor, floorMat);
-        var floorBox = floor.AddComponent<BoxCollider>();
+        GamePrefabs.Model(floor, GamePrefabs.Mat("Floor", new Color(0.45f, 0.4f, 0.35f)));
+        var paint = Kit.Obj("PaintFloor", floor.transform);
+        paint.tag = "Floor";
+        paint.layer = GamePrefabs.LayerFloor;
+        paint.transform.localPosition = new Vector3(0f, 0.005f, 0f);
+        GamePrefabs.Model(paint, GamePrefabs.Mat("PaintFloor", new Color(1f, 1f, 1f, 0f)));
+        var floorBox = paint.AddComponent<BoxCollider>();
         floorBox.size = new Vector3(StageHalfWidth * 2f + 2f, 1f, depth);
-        floorBox.center = new Vector3(0f, -0.5f, mid);
-        var ink = floor.AddComponent<InkCanvas>();
-        var cleaner = Kit.Add<FloorCleaner>(floor, ("defaultPaintParam", 0.03f), ("clearPaintParam", 0.1f),
+        floorBox.center = new Vector3(0f, -0.505f, mid);
+        var ink = paint.AddComponent<InkCanvas>();
+        var cleaner = Kit.Add<FloorCleaner>(paint, ("defaultPaintParam", 0.03f), ("clearPaintParam", 0.1f),
             ("clearTime", 1f), ("clearSkip", 1), ("resetTime", 0.5f));
 
         // Bounce walls (layer Wall). The side walls' inner faces are the enemy entry borders too.

@@ -48,13 +48,13 @@ public static class MenuScene
             ("infoText", Localize(itemInfo, msg, MsgSystem.Label.ItemInfoInit)));
 
         // The menu buttons.
-        var start = Kit.Button("StartButton", contents.transform, "START");
+        var start = Kit.Button("StartButton", contents.transform);
         start.transform.localPosition = new Vector3(0f, -220f, 0f);
-        var movie = Kit.Button("MovieButton", contents.transform, "MOVIE");
+        var movie = Kit.Button("MovieButton", contents.transform);
         movie.transform.localPosition = new Vector3(-200f, -400f, 0f);
-        var store = Kit.Button("StoreButton", contents.transform, "STORE");
+        var store = Kit.Button("StoreButton", contents.transform);
         store.transform.localPosition = new Vector3(0f, -400f, 0f);
-        var option = Kit.Button("OptionButton", contents.transform, "OPTION");
+        var option = Kit.Button("OptionButton", contents.transform);
         option.transform.localPosition = new Vector3(200f, -400f, 0f);
         var menuButtons = Kit.Add<MenuButtons>(contents,
             ("StartButton", start), ("MovieButton", movie), ("StoreButton", store), ("OptionButton", option));

@@ -42,7 +42,6 @@ namespace UnityEngine
         public Transform transform => tr;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public Scene scene => new Scene(sceneData);
         public bool activeSelf => selfActive;
         public bool activeInHierarchy => selfActive && (tr.parent is null || tr.parent.gameObject.activeInHierarchy);
 
@@ -108,41 +107,6 @@ namespace UnityEngine
                 if (c is T t) list.Add(t);
             }
             return list.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
-            return all.Length > 0 ? all[0] : default(T);
-        }
-
-        /// <summary>Depth first, this object first; only active objects unless includeInactive.</summary>
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            List<T> list = new List<T>();
-            Collect(this, includeInactive, list);
-            return list.ToArray();
-        }
-
-        static void Collect<T>(GameObject g, bool includeInactive, List<T> list)
-        {
-            if (!includeInactive && !g.activeInHierarchy) return;
-            foreach (Component c in g.components)
-            {
-                if (c is T t) list.Add(t);
-            }
-            foreach (Transform child in g.tr.children) Collect(child.gameObject, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = tr; t != null; t = t.parent)
-            {
-                if (!t.gameObject.activeInHierarchy) continue;
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default(T);
         }
 
         // ---- Find, SendMessage ----

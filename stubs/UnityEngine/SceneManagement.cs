@@ -24,18 +24,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(SceneData data) { this.data = data; }
 
         public string name => data?.name;
-        public bool isLoaded => data != null && data.loaded;
-        public bool IsValid() => data != null;
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> list = new List<GameObject>();
-            foreach (GameObject g in Engine.objects)
-            {
-                if (data != null && g.sceneData == data && !g.destroyed && g.transform.parent == null) list.Add(g);
-            }
-            return list.ToArray();
-        }
     }
 
     public static class SceneManager
@@ -53,7 +41,6 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount => scenes.Count;
         public static Scene GetSceneAt(int index) => new Scene(scenes[index]);
-        public static Scene GetActiveScene() => new Scene(active);
 
         /// <summary>A loaded (or loading) scene; an invalid Scene (name null) if there is none.</summary>
         public static Scene GetSceneByName(string name)
