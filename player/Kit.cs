@@ -63,6 +63,12 @@ public static class Kit
             for (int i = 0; i < list.Count; i++) a.SetValue(Convert(list[i], type.GetElementType()), i);
             return a;
         }
+        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && value is IList items)
+        {
+            var l = (IList)Activator.CreateInstance(type);
+            foreach (object item in items) l.Add(Convert(item, type.GetGenericArguments()[0]));
+            return l;
+        }
         if (value is IConvertible) return System.Convert.ChangeType(value, type);
         return value;
     }

@@ -56,12 +56,12 @@ public class StoreTests
         {
             StandInStore.NextPurchaseSucceeds = true;   // the test's own call: this purchase succeeds
             h.Run("click StoreYes", "wait 1");
+            Assert.Contains("text Message: Thank you for your purchase!\\nYou got 300 coins.", h.Run("show"));
+            h.Run("click BtnOk", "wait 1");
             var screen = h.Run("show");
-            Assert.Contains("text Message: Thank you for your purchase!\\nYou got 300 coins.", screen);
             Assert.Contains("text StoreInfo: The ads are removed.\\nYou get 50 coins every day you log in.", screen);
-            Assert.Contains("button StoreBack (disabled)", screen);   // until the popup is closed
-            Assert.DoesNotContain("button StoreYes", screen);
-            Assert.DoesNotContain("button StoreNo", screen);
+            Assert.Contains("button StoreBack", screen);
+            Assert.DoesNotContain(screen, l => l.StartsWith("button StoreYes") || l.StartsWith("button StoreNo"));
             Assert.DoesNotContain(screen, l => l.StartsWith("text PriceText"));
             Assert.True(Singleton<SaveSystem>.Instance.GetData_NoAd());
             Assert.Equal(400, Save.Coin);

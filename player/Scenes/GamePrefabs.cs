@@ -170,7 +170,9 @@ public static class GamePrefabs
 
         c.AddTransition("Any", "dead", false, AnimatorCondition.Trigger("Death"));
         c.AddTransition("Any", "dead", false, AnimatorCondition.Trigger("Death(Middle)"));
-        c.AddTransition("Any", "damage", false, AnimatorCondition.Trigger("Damage"));
+        // Damage from the live states only (and again from damage), so a hit never cuts the death short.
+        foreach (var from in new[] { "idle", "walk", "damage", "joy", "landing" })
+            c.AddTransition(from, "damage", false, AnimatorCondition.Trigger("Damage"));
         c.AddTransition("dead", "idle", true);
         c.AddTransition("damage", "idle", true);
         c.AddTransition("idle", "walk", false, AnimatorCondition.Int("State", 1));

@@ -177,7 +177,7 @@ public static class GameScene
         var ballPrefab = GamePrefabs.Ball(false);
         var laserPrefab = GamePrefabs.Ball(true);
         Kit.Add<BallManager>(Kit.Obj("BallManager"), ("ballPrefab", ballPrefab), ("laserPrefab", laserPrefab),
-            ("InitBallCount", 3), ("ballShotPosZ", BallShotPosZ), ("counterUI", counterUI),
+            ("InitBallCount", 1), ("ballShotPosZ", BallShotPosZ), ("counterUI", counterUI),
             ("ballDefaultRotate", Vector3.zero));
 
         Kit.Add<EnemyManager>(Kit.Obj("EnemyManager"),
