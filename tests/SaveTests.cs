@@ -134,6 +134,12 @@ public class SaveTests
             // An empty file too.
             File.WriteAllBytes(systemFile, new byte[0]);
             Assert.Equal(initCoin, FreshSaveSystem().GetData().Coin);
+
+            // Clearing used data resets every field, the high score too.
+            var used = save.GetData();
+            used.HighScore = 1200;
+            used.Clear();
+            Assert.Equal(0, used.HighScore);
         }
     }
 

@@ -57,6 +57,7 @@ public class StoreTests
             StandInStore.NextPurchaseSucceeds = true;   // the test's own call: this purchase succeeds
             h.Run("click StoreYes", "wait 1");
             Assert.Contains("text Message: Thank you for your purchase!\\nYou got 300 coins.", h.Run("show"));
+            Assert.DoesNotContain("sound: sys_error", h.Lines);   // the success popup is no error window
             h.Run("click BtnOk", "wait 1");
             var screen = h.Run("show");
             Assert.Contains("text StoreInfo: The ads are removed.\\nYou get 50 coins every day you log in.", screen);
