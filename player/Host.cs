@@ -213,6 +213,7 @@ public class Host
             Engine.Print("button " + label(b.gameObject) + (!b.enabled ? " (disabled)" : !b.interactable ? " (not interactable)" : ""));
         foreach (var t in toggles)
             Engine.Print("toggle " + label(t.gameObject) + ": " + (t.isOn ? "on" : "off") + (!t.enabled || !t.interactable ? " (not interactable)" : ""));
+        foreach (var l in GUI.LastPassButtons) Engine.Print("gui " + l);
     }
 
     // ---- argument helpers ------------------------------------------------------------------
