@@ -316,6 +316,7 @@ public static class GamePrefabs
                 var main = ps.main;
                 main.loop = false;
                 main.duration = 1f;
+                main.playOnAwake = false;   // EffectManager plays each effect itself
                 Kit.Add<EffectModule>(go);
                 return go;
             });
