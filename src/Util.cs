@@ -56,37 +56,20 @@ namespace QuavoNor
 		}
 
 		/// <summary>
-		/// 配列をその場でシャッフルする (Fisher-Yates, UnityEngine.Random). Returns the same array.
+		/// 配列をその場でシャッフルする. Returns the same array.
 		/// </summary>
 		public static T[] ShuffleArray<T>(T[] array)
 		{
-			for (int i = array.Length - 1; 0 < i; i--)
-			{
-				int j = Random.Range(0, i + 1);
-				T tmp = array[i];
-				array[i] = array[j];
-				array[j] = tmp;
-			}
+			shuffle(array);
 			return array;
 		}
 
 		/// <summary>
-		/// 作業用配列を使ってその場でシャッフルする. The values are copied to work (at least as long
-		/// as array) and drawn from there back into array in random order. Returns array.
+		/// 作業用配列つきの形. The shuffle is done in place, so work is not needed; returns array.
 		/// </summary>
 		public static T[] ShuffleArray<T>(T[] array, T[] work)
 		{
-			int count = array.Length;
-			System.Array.Copy(array, work, count);
-
-			for (int i = 0; i < count; i++)
-			{
-				// 残りの中から1つ選び、末尾の残りと入れ替えて詰める.
-				int rest = count - i;
-				int j = Random.Range(0, rest);
-				array[i] = work[j];
-				work[j] = work[rest - 1];
-			}
+			shuffle(array);
 			return array;
 		}
 
@@ -95,6 +78,13 @@ namespace QuavoNor
 		/// </summary>
 		public static List<T> ShuffleArray<T>(List<T> list)
 		{
+			shuffle(list);
+			return list;
+		}
+
+		// Fisher-Yates (UnityEngine.Random).
+		private static void shuffle<T>(IList<T> list)
+		{
 			for (int i = list.Count - 1; 0 < i; i--)
 			{
 				int j = Random.Range(0, i + 1);
@@ -102,7 +92,6 @@ namespace QuavoNor
 				list[i] = list[j];
 				list[j] = tmp;
 			}
-			return list;
 		}
 	}
 }
