@@ -118,13 +118,6 @@ public static class Kit
         return t;
     }
 
-    /// <summary>A silent clip of the given length (placeholder audio).</summary>
-    public static AudioClip Clip(string name, float seconds = 1f)
-    {
-        const int rate = 44100;
-        return AudioClip.Create(name, Math.Max(1, (int)(seconds * rate)), 1, rate, false);
-    }
-
     /// <summary>
     /// The window controller the game's popups and windows share, int parameter param (0 hide,
     /// 1 in, 2 out): Hide (default) -> In when param is 1 -> Idle at exit time -> Out when param

@@ -39,8 +39,6 @@ namespace UnityEngine
         public Rect rect { get { return m_rect; } set { m_rect = value; } }
 
         public Rect pixelRect => new Rect(m_rect.x * Screen.width, m_rect.y * Screen.height, m_rect.width * Screen.width, m_rect.height * Screen.height);
-        public int pixelWidth => (int)Math.Round(m_rect.width * Screen.width);
-        public int pixelHeight => (int)Math.Round(m_rect.height * Screen.height);
 
         /// Width / height; from the pixel rect until set, and again after ResetAspect.
         public float aspect

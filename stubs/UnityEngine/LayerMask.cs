@@ -24,7 +24,6 @@ namespace UnityEngine
         /// Stand-in hook: names a layer (0..31), as the project's tag and layer settings would.
         public static void SetLayerName(int layer, string name) { names[layer] = name; }
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? (names[layer] ?? "") : "";
 
         public static int NameToLayer(string layerName)
         {

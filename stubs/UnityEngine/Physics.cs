@@ -20,7 +20,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
         /// Colliders closer than this count as touching.
         internal const float ContactOffset = 0.01f;
 
@@ -42,7 +41,6 @@ namespace UnityEngine
             Physics.ignore[layer2, layer1] = ignore;
         }
 
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignore[layer1, layer2];
 
         // ---------------- shapes ----------------
 

@@ -21,7 +21,6 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-        public bool raycastTarget { get; set; } = true;
 
         public RectTransform rectTransform { get { return (transform as RectTransform) ?? GetComponent<RectTransform>(); } }
     }
