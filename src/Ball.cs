@@ -298,11 +298,12 @@ namespace QuavoNor
 			this.shootTimer		+= Util.DeltaTime;
 		}
 
-		public void Setup()
+		public void Setup( bool laser )
 		{
 			this.isNextBall	= false;
 			this.isShooting	= false;
 			this.shootTimer	= 0f;
+			this.isLaser	= laser;
 		}
 
 		public void Shoot( Vector3 velocity, bool laser )

@@ -320,7 +320,7 @@ namespace QuavoNor
 
             Ball ball = obj.GetComponent<Ball>();
             ballList.Add(ball);
-            ball.Setup();
+            ball.Setup(laser);
 
             // Removal goes through onBallRemove, so Delete() shrinks ballList; the delete loops
             // rely on this or they would never end.

@@ -368,7 +368,11 @@ namespace QuavoNor
 		public void StartContinue()
 		{
 			foreach( var gmk in this.gmkList ){
+				this.gridState[gmk.gridX, gmk.gridZ] = -1;
+			}
+			foreach( var gmk in this.gmkList ){
 				gmk.StartContinue();
+				this.gridState[gmk.gridX, gmk.gridZ] = (int)gmk.gmkType;
 			}
 		}
 
