@@ -1,6 +1,7 @@
 // The Menu scene's jobs, played through the player: entry, item shop, start, not enough coins,
 // the coin video, options, login bonus, resume prompt, review prompt and the back key.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -115,8 +116,14 @@ public class MenuTests
                 WaitMenu(h);
                 h.Run("click MovieButton", "wait 1");
                 Assert.Contains("text Message: Watch a video to get coins?", h.Run("show"));
+                var calls = new List<string>();
+                var video = AdManager.AdType.RewardBasedVideo;
+                AdManager.Instance.AddCallBackStarted(video, () => calls.Add("started"));
+                AdManager.Instance.AddCallBackRewarded(video, () => calls.Add("rewarded"));
+                AdManager.Instance.AddCallBackClosed(video, () => calls.Add("closed"));
                 h.Run("click BtnYes", "wait 3");
                 Assert.Contains("ad: rewarded video shown", h.Lines);
+                Assert.Equal(new[] { "started", "rewarded", "closed" }, calls);
                 var screen = h.Run("show");
                 Assert.Contains("text Message: Thanks for watching!\\nYou got 30 coins.", screen);
                 Assert.Contains("text CoinText: 130", screen);

@@ -41,6 +41,7 @@ public class TestSceneTests
 
             Assert.True(h.WaitUntil(() => GUI.LastPassButtons.Contains("Admob Video")
                 && GUI.LastPassButtons.Contains("AppLovin Video"), 3f));
+            Assert.True(QuavoNor.AdManager.Instance.IsTimeOutRewardBasedVideo());
             Assert.DoesNotContain(h.Lines, l => l.StartsWith("ad: "));
         }
     }
