@@ -14,23 +14,22 @@ public class Host
 {
     public const int FramesPerSecond = 60;
 
-    public string FirstScene { get; private set; } = "Logo";
-    public string DataPath { get; private set; }
-    public int? Seed { get; private set; }
-    public SystemLanguage Language { get; private set; } = SystemLanguage.Japanese;
-    public RuntimePlatform Platform { get; private set; } = RuntimePlatform.Android;
+    readonly string firstScene = "Logo";
 
     /// <summary>True once `quit` was typed or the game called Application.Quit.</summary>
     public bool HasQuit { get { return quitTyped || Engine.HasQuit; } }
     bool quitTyped;
 
-    public const string Usage =
+    const string Usage =
         "usage: dotnet run --project player -- [--scene NAME] [--data DIR] [--seed N] [--language NAME] [--platform NAME]";
 
     /// <summary>Parses the options, sets the engine's application settings and registers the scenes.</summary>
     public Host(string[] args)
     {
-        DataPath = Path.Combine(Directory.GetCurrentDirectory(), "playerdata");
+        string dataPath = Path.Combine(Directory.GetCurrentDirectory(), "playerdata");
+        int? seed = null;
+        SystemLanguage language = SystemLanguage.Japanese;
+        RuntimePlatform platform = RuntimePlatform.Android;
         for (int i = 0; i < args.Length; i++)
         {
             string opt = args[i];
@@ -38,24 +37,24 @@ public class Host
             string val = args[++i];
             switch (opt)
             {
-                case "--scene": FirstScene = val; break;
-                case "--data": DataPath = Path.GetFullPath(val); break;
-                case "--seed": Seed = int.Parse(val, CultureInfo.InvariantCulture); break;
-                case "--language": Language = Parse<SystemLanguage>(opt, val); break;
-                case "--platform": Platform = Parse<RuntimePlatform>(opt, val); break;
+                case "--scene": firstScene = val; break;
+                case "--data": dataPath = Path.GetFullPath(val); break;
+                case "--seed": seed = int.Parse(val, CultureInfo.InvariantCulture); break;
+                case "--language": language = Parse<SystemLanguage>(opt, val); break;
+                case "--platform": platform = Parse<RuntimePlatform>(opt, val); break;
                 default: throw new ArgumentException("unknown option " + opt + "\n" + Usage);
             }
         }
-        if (!Scenes.Names.Contains(FirstScene))
-            throw new ArgumentException("unknown scene " + FirstScene + " (scenes: " + string.Join(", ", Scenes.Names) + ")");
+        if (!Scenes.Builders.ContainsKey(firstScene))
+            throw new ArgumentException("unknown scene " + firstScene + " (scenes: " + string.Join(", ", Scenes.Builders.Keys) + ")");
 
-        Directory.CreateDirectory(DataPath);
-        Application.persistentDataPath = DataPath;
-        Application.temporaryCachePath = Path.Combine(DataPath, "cache");
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+        Application.temporaryCachePath = Path.Combine(dataPath, "cache");
         Directory.CreateDirectory(Application.temporaryCachePath);
-        Application.systemLanguage = Language;
-        Application.platform = Platform;
-        if (Seed.HasValue) UnityEngine.Random.InitState(Seed.Value);
+        Application.systemLanguage = language;
+        Application.platform = platform;
+        if (seed.HasValue) UnityEngine.Random.InitState(seed.Value);
 
         Scenes.Register();
     }
@@ -71,7 +70,7 @@ public class Host
     /// <summary>Loads the first scene, as the engine does at launch.</summary>
     public void Start()
     {
-        SceneManager.LoadScene(FirstScene, LoadSceneMode.Additive);
+        SceneManager.LoadScene(firstScene, LoadSceneMode.Additive);
     }
 
     /// <summary>Runs one typed command; false once the player has quit.</summary>
@@ -117,12 +116,12 @@ public class Host
     }
 
     /// <summary>Runs frames for the given seconds (60 a second), stopping early if the game quits.</summary>
-    public void Wait(float seconds)
+    void Wait(float seconds)
     {
         Frames(Math.Max(1, (int)Math.Round(seconds * FramesPerSecond)));
     }
 
-    public void Frames(int count)
+    void Frames(int count)
     {
         for (int i = 0; i < count && !Engine.HasQuit; i++) Engine.Frame();
     }
@@ -130,7 +129,7 @@ public class Host
     // ---- click: the event system's part --------------------------------------------------
 
     /// <summary>Presses the clickable Button, or flips the Toggle, named name (or path A/B).</summary>
-    public void Click(string name)
+    void Click(string name)
     {
         Selectable target = UnityEngine.Object.FindObjectsOfType<Button>().Cast<Selectable>()
             .Concat(UnityEngine.Object.FindObjectsOfType<Toggle>())
@@ -193,7 +192,7 @@ public class Host
     // ---- show: what the screen holds -------------------------------------------------------
 
     /// <summary>Prints the loaded scenes, the active texts, buttons and toggles.</summary>
-    public void Show()
+    void Show()
     {
         var scenes = new List<string>();
         for (int i = 0; i < SceneManager.sceneCount; i++) scenes.Add(SceneManager.GetSceneAt(i).name);

@@ -75,6 +75,17 @@ public static class Kit
 
     // ---- small UI pieces --------------------------------------------------------------
 
+    /// <summary>The orthographic UI camera, 100 px a unit over the 640x1136 screen.</summary>
+    public static Camera UICamera()
+    {
+        var go = Obj("UICamera");
+        go.transform.localPosition = new Vector3(0f, 0f, -10f);
+        var camera = go.AddComponent<Camera>();
+        camera.orthographic = true;
+        camera.orthographicSize = 5.68f;                     // 1136 px / 2 at 100 px per unit
+        return camera;
+    }
+
     /// <summary>A screen-space Canvas with a CanvasScaler (a UI root).</summary>
     public static Canvas Canvas(string name, Transform parent = null)
     {
@@ -98,6 +109,23 @@ public static class Kit
         return t;
     }
 
+    /// <summary>A LocalizeText on text's object showing label of the shipped MsgSystem.</summary>
+    public static LocalizeText Localize(Text text, MsgSystem.Label label)
+    {
+        return Add<LocalizeText>(text.gameObject,
+            ("messageData", Resources.Load<MsgSystem>("ScriptableObjects/MsgSystem")), ("labelName", label.ToString()));
+    }
+
+    /// <summary>The dark Filter laid behind windows: a blank Image of the given alpha, hidden at first.</summary>
+    public static Filter Filter(Transform parent, float alpha)
+    {
+        var image = Image("Filter", parent);
+        image.color = new Color(0f, 0f, 0f, alpha);
+        var filter = image.gameObject.AddComponent<Filter>();
+        image.gameObject.SetActive(false);
+        return filter;
+    }
+
     /// <summary>A UI Button on a blank Image; a label Text child named "Label" when label is given.</summary>
     public static Button Button(string name, Transform parent, string label = null)
     {
@@ -118,28 +146,36 @@ public static class Kit
         return t;
     }
 
+    /// <summary>An Animator on go running controller.</summary>
+    public static Animator Animator(GameObject go, RuntimeAnimatorController controller)
+    {
+        var animator = go.AddComponent<Animator>();
+        animator.runtimeAnimatorController = controller;
+        return animator;
+    }
+
     /// <summary>
-    /// The window controller the game's popups and windows share, int parameter param (0 hide,
-    /// 1 in, 2 out): Hide (default) -> In when param is 1 -> Idle at exit time -> Out when param
-    /// is 2 -> Closed at exit time (-> In again when param is 1). A close before the window has
+    /// The window controller the game's popups and windows share, int parameter State (0 hide,
+    /// 1 in, 2 out): Hide (default) -> In when State is 1 -> Idle at exit time -> Out when State
+    /// is 2 -> Closed at exit time (-> In again when State is 1). A close before the window has
     /// begun to open goes Hide -> Out. In, Idle and Out each carry a CommonAnimationState whose
     /// state field names the state, so the end of Out reaches the window (which then hides itself).
     /// </summary>
-    public static RuntimeAnimatorController WindowController(string param = "State", float inTime = 0.25f, float outTime = 0.25f)
+    public static RuntimeAnimatorController WindowController(float inTime = 0.25f, float outTime = 0.25f)
     {
         var c = new RuntimeAnimatorController();
-        c.AddParameter(param, AnimatorControllerParameterType.Int);
+        c.AddParameter("State", AnimatorControllerParameterType.Int);
         c.AddState("Hide", 1f, true);
         c.AddState("In", inTime, false, State(QuavoNor.AnimationState.In));
         c.AddState("Idle", 1f, true, State(QuavoNor.AnimationState.Idle));
         c.AddState("Out", outTime, false, State(QuavoNor.AnimationState.Out));
         c.AddState("Closed", 1f, true);
-        c.AddTransition("Hide", "In", false, AnimatorCondition.Int(param, 1));
-        c.AddTransition("Hide", "Out", false, AnimatorCondition.Int(param, 2));
+        c.AddTransition("Hide", "In", false, AnimatorCondition.Int("State", 1));
+        c.AddTransition("Hide", "Out", false, AnimatorCondition.Int("State", 2));
         c.AddTransition("In", "Idle", true);
-        c.AddTransition("Idle", "Out", false, AnimatorCondition.Int(param, 2));
+        c.AddTransition("Idle", "Out", false, AnimatorCondition.Int("State", 2));
         c.AddTransition("Out", "Closed", true);
-        c.AddTransition("Closed", "In", false, AnimatorCondition.Int(param, 1));
+        c.AddTransition("Closed", "In", false, AnimatorCondition.Int("State", 1));
         return c;
     }
 

@@ -21,10 +21,7 @@ public static class Program
         }
         host.Start();
         string line;
-        while (!host.HasQuit && (line = Console.ReadLine()) != null)
-        {
-            if (!host.Run(line)) break;
-        }
+        while (!host.HasQuit && (line = Console.ReadLine()) != null) host.Run(line);
         return 0;
     }
 }

@@ -21,8 +21,6 @@ public static class Scenes
         { "DebugMenu", DebugMenuScene.Build },
     };
 
-    public static IEnumerable<string> Names { get { return Builders.Keys; } }
-
     public static void Register()
     {
         foreach (var pair in Builders) SceneManager.RegisterBuilder(pair.Key, pair.Value);

@@ -60,14 +60,5 @@ namespace QuavoNor
 		{
 			return this.phaseTimer;
 		}
-
-		/// <summary>
-		/// 開いているか: the object is shown (active in the hierarchy). Windows that open and close
-		/// by phases (StoreWindow, OptionWindow) answer with their own, narrower IsOpen.
-		/// </summary>
-		public bool IsOpen()
-		{
-			return this.gameObject.activeInHierarchy;
-		}
 	}
 }

@@ -8,7 +8,6 @@ namespace QuavoNor
 	[Serializable]
 	public class CryptBool : ICryptType<bool>
 	{
-		private static readonly Random keySource = new Random();
 		private const int SHIFT = 3;
 
 		private int key;
@@ -16,7 +15,7 @@ namespace QuavoNor
 
 		public CryptBool()
 		{
-			this.key = keySource.Next();
+			this.key = Random.Shared.Next();
 			this.value = false;
 		}
 

@@ -8,7 +8,6 @@ namespace QuavoNor
 	[Serializable]
 	public class CryptFloat : ICryptType<float>
 	{
-		private static readonly Random keySource = new Random();
 		private const int SHIFT = 13;
 
 		private int key;
@@ -16,7 +15,7 @@ namespace QuavoNor
 
 		public CryptFloat()
 		{
-			this.key = keySource.Next();
+			this.key = Random.Shared.Next();
 			this.value = 0f;
 		}
 

@@ -8,7 +8,6 @@ namespace QuavoNor
 	[Serializable]
 	public class CryptInt : ICryptType<int>
 	{
-		private static readonly Random keySource = new Random();
 		private const int SHIFT = 7;
 
 		private int key;
@@ -16,7 +15,7 @@ namespace QuavoNor
 
 		public CryptInt()
 		{
-			this.key = keySource.Next();
+			this.key = Random.Shared.Next();
 			this.value = 0;
 		}
 

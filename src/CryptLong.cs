@@ -8,7 +8,6 @@ namespace QuavoNor
 	[Serializable]
 	public class CryptLong : ICryptType<long>
 	{
-		private static readonly Random keySource = new Random();
 		private const int SHIFT = 11;
 
 		private int keyLow;
@@ -18,8 +17,8 @@ namespace QuavoNor
 
 		public CryptLong()
 		{
-			this.keyLow = keySource.Next();
-			this.keyHigh = keySource.Next();
+			this.keyLow = Random.Shared.Next();
+			this.keyHigh = Random.Shared.Next();
 			this.value = 0;
 		}
 

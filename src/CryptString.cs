@@ -8,14 +8,12 @@ namespace QuavoNor
 	[Serializable]
 	public class CryptString : ICryptType<string>
 	{
-		private static readonly Random keySource = new Random();
-
 		private char key;
 		private char[] data;
 
 		public CryptString()
 		{
-			this.key = (char)keySource.Next(1, char.MaxValue);
+			this.key = (char)Random.Shared.Next(1, char.MaxValue);
 			this.data = null;
 		}
 

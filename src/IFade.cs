@@ -4,7 +4,5 @@
 /// </summary>
 public interface IFade
 {
-	float Range { get; }
-
 	void UpdateMaskCutout(float range);
 }

@@ -49,8 +49,7 @@ namespace QuavoNor
 				yield return null;
 			}
 
-			SystemSaveData saveData = Singleton<SaveSystem>.Instance.GetData();
-			SystemLanguage language = (null != saveData) ? (SystemLanguage)saveData.Language : Application.systemLanguage;
+			SystemLanguage language = (SystemLanguage)Singleton<SaveSystem>.Instance.GetData().Language;
 			if (!MessageObject.Entity<MsgSystem>().HasSheet(language))
 			{
 				language = BaseScriptableObject<LocalizeSet>.Entity.DefaultLanguage;

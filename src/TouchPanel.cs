@@ -95,14 +95,11 @@ namespace QuavoNor
 
 		/// <summary>
 		/// 最後にタッチしていた位置（スクリーン座標、離した瞬間は離した位置）
+		/// GetTouchPoint がすでにそれを返す（タッチがなければ最後の位置）
 		/// </summary>
 		public Vector2 GetLastTouchPoint(int index)
 		{
-			if (TouchState.None != GetTouchState(index))
-			{
-				return GetTouchPoint(index);
-			}
-			return this.lastTouchPoint[index];
+			return GetTouchPoint(index);
 		}
 
 		/// <summary>

@@ -1,55 +1,27 @@
 // The Game scene's further jobs, played through the player with seed 1 (issue 11): the boss, the
 // gold zombie, the gimmick items (schedule, ball split, bomb, laser), the death roller bought in
-// the item shop, the continue offer (video, No, timeout, failed video) and resuming an
-// interrupted game. Each test sets the GameParam values that bring its job within a short run;
-// they are read afresh from GameParam.json before and after.
+// the item shop, the continue offer (video, timeout, failed video; No: GameTests) and resuming an
+// interrupted game. Each test sets the GameParam values that bring its job within a short run
+// (each Harness reads GameParam afresh from GameParam.json).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using QuavoNor;
 using Xunit;
+using static Harness;
 
 public class GameItemTests
 {
-    const string ParamPath = "ScriptableObjects/GameParam";
-
-    /// <summary>The player on scene, with GameParam values set by set (put back at Dispose).</summary>
-    sealed class Play : IDisposable
+    /// <summary>The player on scene, GameParam changed by set before it is built.</summary>
+    static Harness Play(Action<GameParam> set = null, string scene = "Game", string dataDir = null)
     {
-        public readonly Harness H;
-
-        public Play(Action<GameParam> set = null, string scene = "Game", string dataDir = null)
-        {
-            Engine.Reset();                 // forgets the loaded assets, so the next Load reads the file
-            GameParam.Load(ParamPath);
-            if (set != null) set(GameParam.Entity);
-            H = new Harness(scene, 1, dataDir, "--language", "English");
-        }
-
-        public void Dispose()
-        {
-            H.Dispose();
-            GameParam.Load(ParamPath);
-        }
-    }
-
-    static readonly MethodInfo CurrentPhase =
-        typeof(BasePhaseBehaviour).GetMethod("GetCurrentPhase", BindingFlags.NonPublic | BindingFlags.Instance);
-    static readonly Type GamePhase = typeof(Game).GetNestedType("Phase", BindingFlags.NonPublic);
-
-    /// <summary>The play session's phase, e.g. "PHASE_SHOT" ("" without a Game).</summary>
-    static string Phase()
-    {
-        Game game = UnityEngine.Object.FindObjectOfType<Game>();
-        return game == null ? "" : Enum.GetName(GamePhase, CurrentPhase.Invoke(game, null));
+        return new Harness(scene, dataDir, set, "--language", "English");
     }
 
     static bool WaitPhase(Harness h, string phase, float seconds = 20f)
     {
-        return h.WaitUntil(() => Phase() == phase, seconds);
+        return h.WaitUntil(() => GamePhase() == phase, seconds);
     }
 
     /// <summary>
@@ -75,8 +47,8 @@ public class GameItemTests
     static void Turn(Harness h, Func<Vector3> target = null)
     {
         Shoot(h, target);
-        Assert.True(h.WaitUntil(() => Phase() != "PHASE_SHOT", 2f));
-        Assert.True(h.WaitUntil(() => Phase() == "PHASE_SHOT" || Phase() == "PHASE_RESULT", 30f));
+        Assert.True(h.WaitUntil(() => GamePhase() != "PHASE_SHOT", 2f));
+        Assert.True(h.WaitUntil(() => GamePhase() == "PHASE_SHOT" || GamePhase() == "PHASE_RESULT", 30f));
     }
 
     static T[] All<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>(); }
@@ -110,9 +82,8 @@ public class GameItemTests
     [Fact]
     public void BossEntersWithTheCameraFlyInAndDuckedMusic_ItsDefeatShakesTheCamera()
     {
-        using (var play = new Play(p => { EmptyField(p); p.BossEntryTurn = 1; p.BossZombie.HP = 0.5f; }))
+        using (var h = Play(p => { EmptyField(p); p.BossEntryTurn = 1; p.BossZombie.HP = 0.5f; }))
         {
-            Harness h = play.H;
             Transform cam = GameCamera.Instance.transform;
             Vector3 rest = cam.position;
             Shoot(h);
@@ -124,7 +95,7 @@ public class GameItemTests
             {
                 minVolume = Mathf.Min(minVolume, Sound.Instance.Param.BGMVolume);
                 nearest = Mathf.Min(nearest, Vector3.Distance(cam.position, boss.transform.position));
-                return Phase() == "PHASE_ENEMY_START";
+                return GamePhase() == "PHASE_ENEMY_START";
             }, 15f));
             Assert.Equal(0.6f, minVolume, 2);                       // music ducked ...
             Assert.Equal(1f, Sound.Instance.Param.BGMVolume);       // ... and back
@@ -148,7 +119,7 @@ public class GameItemTests
     [Fact]
     public void GoldZombieAppearsOnItsTurnAndDropsItsCoin()
     {
-        using (var play = new Play(p =>
+        using (var h = Play(p =>
         {
             EmptyField(p);
             p.GoldEntryInterval = 0;                                // due in this game ...
@@ -158,8 +129,7 @@ public class GameItemTests
             p.GoldZombie.HP = 0.5f;
         }))
         {
-            Harness h = play.H;
-            SystemSaveData save = Singleton<SaveSystem>.Instance.GetData();
+            SystemSaveData save = SaveData;
             Turn(h);
             Assert.Empty(All<EnemyZombieGold>());
             Assert.Equal(1, save.GoldInterval);
@@ -184,9 +154,8 @@ public class GameItemTests
     public void ItemsAppearOnTheirSchedule_TheBallItemSplitsTheBallAndAddsOne()
     {
         // A ball item every turn on the row ahead of the shot line; the bomb and laser as the game has them.
-        using (var play = new Play(p => { p.GmkBall.PeriodEntryCount = p.PeriodTurn; p.GmkEntyrLengthZ = 1; }))
+        using (var h = Play(p => { p.GmkBall.PeriodEntryCount = p.PeriodTurn; p.GmkEntyrLengthZ = 1; }))
         {
-            Harness h = play.H;
             GameParam p = GameParam.Entity;
             Turn(h);
             // The period's order: each type's count, none before its first turn, no laser in period 1.
@@ -222,14 +191,13 @@ public class GameItemTests
     [Fact]
     public void BombItemExplodesAndDamagesTheEnemiesInRange()
     {
-        using (var play = new Play(p =>
+        using (var h = Play(p =>
         {
             ItemEveryTurn(p, GimmickType.Bomb, 8);      // among the first enemies (rows 10 on)
             p.GmkBomb.ExpSize = 5f;                     // a blast reaching 2.5 ...
             p.NormalZombie.BombDamage = 0.5f;           // ... that leaves them standing, with half their HP
         }))
         {
-            Harness h = play.H;
             Turn(h);
             GimmickBomb bomb = All<GimmickBomb>().Single();
             Vector3 at = bomb.transform.position;
@@ -267,9 +235,8 @@ public class GameItemTests
     [Fact]
     public void LaserItemMakesTheNextVolleyOnePiercingLaserBall_ChangedOnce()
     {
-        using (var play = new Play(p => ItemEveryTurn(p, GimmickType.Laser)))
+        using (var h = Play(p => ItemEveryTurn(p, GimmickType.Laser)))
         {
-            Harness h = play.H;
             Turn(h);
             GimmickLaser item = All<GimmickLaser>().Single();
             Shoot(h, () => item.transform.position);
@@ -311,9 +278,8 @@ public class GameItemTests
     [Fact]
     public void BombBoughtInTheShopRollsTheDeathRollerAndTheTurnEndsWithoutAShot()
     {
-        using (var play = new Play(scene: "Menu"))
+        using (var h = Play(scene: "Menu"))
         {
-            Harness h = play.H;
             h.Run("wait 2", "click Item4", "wait 0.5", "click StartButton");
             Assert.True(WaitPhase(h, "PHASE_SHOT", 10f));
             h.Run("wait 0.3");
@@ -325,8 +291,8 @@ public class GameItemTests
             h.Run("click RollerButton");
             Assert.True(h.WaitUntil(() =>
             {
-                if (phases.LastOrDefault() != Phase()) phases.Add(Phase());
-                return Phase() == "PHASE_SHOT";
+                if (phases.LastOrDefault() != GamePhase()) phases.Add(GamePhase());
+                return GamePhase() == "PHASE_SHOT";
             }, 15f));
             Assert.Equal(new[] { "PHASE_ROLLER", "PHASE_BOSS_ENTRY", "PHASE_ENEMY_START", "PHASE_ENEMY",
                 "PHASE_BALL_CHANGE", "PHASE_SHOT" }, phases);
@@ -350,16 +316,15 @@ public class GameItemTests
     static void ToContinueOffer(Harness h)
     {
         Turn(h);
-        Assert.Equal("PHASE_RESULT", Phase());
+        Assert.Equal("PHASE_RESULT", GamePhase());
         Assert.True(h.WaitFor("sound: game_countdown", 10f));
     }
 
     [Fact]
     public void ContinueYesPlaysTheVideoThenPushesEnemiesItemsAndStageBackAndPlayGoesOn()
     {
-        using (var play = new Play(p => { QuickGameOver(p); p.GmkBall.PeriodEntryCount = p.PeriodTurn; }))
+        using (var h = Play(p => { QuickGameOver(p); p.GmkBall.PeriodEntryCount = p.PeriodTurn; }))
         {
-            Harness h = play.H;
             ToContinueOffer(h);
             var enemyZ = All<EnemyBase>().ToDictionary(e => e, e => (e.gridZ, e.transform.position.z));
             var itemZ = All<GimmickBase>().ToDictionary(i => i, i => (i.gridZ, i.transform.position.z));
@@ -374,8 +339,7 @@ public class GameItemTests
             Assert.All(itemZ, kv => Assert.Equal((kv.Value.gridZ + back, kv.Value.z + back), (kv.Key.gridZ, kv.Key.transform.position.z)));
             Assert.Equal(back, floor.localPosition.z);
             // The item grid marks the cells the items stand on now, not the ones they left (the mend).
-            var grid = (int[,])typeof(GimmickManager).GetField("gridState", BindingFlags.NonPublic | BindingFlags.Instance)
-                .GetValue(GimmickManager.Instance);
+            var grid = Field<int[,]>(GimmickManager.Instance, "gridState");
             var marked = new List<(int, int)>();
             for (int x = 0; x < grid.GetLength(0); x++)
                 for (int z = 0; z < grid.GetLength(1); z++)
@@ -383,17 +347,16 @@ public class GameItemTests
             Assert.Equal(itemZ.Keys.Select(i => (i.gridX, i.gridZ)).OrderBy(c => c), marked.OrderBy(c => c));
 
             Turn(h);
-            Assert.Equal("PHASE_SHOT", Phase());
+            Assert.Equal("PHASE_SHOT", GamePhase());
             Assert.Equal(2, TotalTurn);
         }
     }
 
     [Fact]
-    public void ContinueNoOrTheTimeoutEndsAtTheResult()
+    public void ContinueTimeoutEndsAtTheResult()
     {
-        using (var play = new Play(p => { QuickGameOver(p); p.ContinueTimeLimit = 3; }))
+        using (var h = Play(p => { QuickGameOver(p); p.ContinueTimeLimit = 3; }))
         {
-            Harness h = play.H;
             ToContinueOffer(h);
             var timer = new List<string>();
             Assert.True(h.WaitUntil(() =>
@@ -406,29 +369,19 @@ public class GameItemTests
             Assert.Equal(3, h.Lines.Count(l => l == "sound: game_countdown"));
             Assert.True(new SaveSystem().GetRebootData().IsNoReboot());
         }
-        using (var play = new Play(QuickGameOver))
-        {
-            Harness h = play.H;
-            ToContinueOffer(h);
-            h.Run("click ContinueNoButton");
-            Assert.True(h.WaitFor("scene loaded: Menu", 3f));
-            Assert.Contains("sound: game_over", h.Lines);
-            Assert.True(new SaveSystem().GetRebootData().IsNoReboot());
-        }
     }
 
     [Fact]
     public void FailedVideoShowsContinueError()
     {
-        using (var play = new Play(QuickGameOver))
+        using (var h = Play(QuickGameOver))
         {
-            Harness h = play.H;
             StandInAds.AdNetwork.LoadsFail = true;
             ToContinueOffer(h);
             h.Run("click ContinueYesButton", "wait 1");
             Assert.Contains("text Message: The video could not be loaded.\\nPlease try again later.", h.Run("show"));
             h.Run("click BtnOk", "wait 1");
-            Assert.Equal("PHASE_CONTINUE_CHECK", Phase());
+            Assert.Equal("PHASE_CONTINUE_CHECK", GamePhase());
             Assert.Contains("text Message: Watch the video to the end to continue.\\nTry again?", h.Run("show"));
             h.Run("click BtnNo");
             Assert.True(h.WaitFor("scene loaded: Menu", 3f));
@@ -437,7 +390,7 @@ public class GameItemTests
 
     // ---- J15 save and resume -----------------------------------------------------------------
 
-    static string Field()
+    static string PlayField()
     {
         var lines = All<EnemyBase>().Select(e => e.enemyType + " hp " + e.HP + "/" + e.MaxHP + " at " + e.gridX + "," + e.gridZ
             + " " + e.transform.position + " entry " + e.ActivePos)
@@ -450,13 +403,11 @@ public class GameItemTests
     [Fact]
     public void SavedAtEveryShotTurn_LeavingAndResumingRestoresTheTurn()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "quavonor-resume-" + Guid.NewGuid().ToString("N"));
-        try
+        using (var dir = new TempDir())
         {
             string saved;
-            using (var play = new Play(p => p.GmkBall.PeriodEntryCount = p.PeriodTurn, dataDir: dir))
+            using (var h = Play(p => p.GmkBall.PeriodEntryCount = p.PeriodTurn, dataDir: dir.Path))
             {
-                Harness h = play.H;
                 for (int turn = 0; turn < 3; turn++)
                 {
                     Assert.True(WaitPhase(h, "PHASE_SHOT"));
@@ -467,22 +418,20 @@ public class GameItemTests
                     Assert.Equal(All<GimmickBase>().Length, disk.GimmickCount);
                     if (turn < 2) Turn(h);
                 }
-                saved = Field();
+                saved = PlayField();
                 Assert.NotEmpty(All<GimmickBase>());
                 Assert.Contains(All<EnemyBase>(), e => 0f < e.HP && e.HP < e.MaxHP);
                 Shoot(h);
                 h.Run("wait 0.5");          // leave in mid-volley
             }
-            using (var play = new Play(scene: "Menu", dataDir: dir))
+            using (var h = Play(scene: "Menu", dataDir: dir.Path))
             {
-                Harness h = play.H;
                 Assert.Contains("text Message: Resume the interrupted game?", h.Run("wait 3", "show"));
                 h.Run("click BtnYes");
                 Assert.True(WaitPhase(h, "PHASE_SHOT", 10f));
                 h.Run("wait 0.1");
-                Assert.Equal(saved, Field());
+                Assert.Equal(saved, PlayField());
             }
         }
-        finally { if (Directory.Exists(dir)) Directory.Delete(dir, true); }
     }
 }

@@ -3,53 +3,40 @@
 // game over with its result; and the first commit's slips that show through them (issue 13: the
 // quick entry's landing row, an effect's first play, the floor cleaner's skip count, the continue
 // buttons after the choice). GameParam values are set before a session so a job comes within a
-// short run; the class loads GameParam afresh before and after each test.
+// short run (each Harness reads GameParam afresh).
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using QuavoNor;
 using Xunit;
+using static Harness;
 
-public class GameTests : IDisposable
+public class GameTests
 {
-    const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-    // Game.Phase values (private enum).
-    const int PhaseShot = 7, PhaseAttack = 9, PhaseEnemy = 12, PhaseGameOver = 14, PhaseResult = 15;
     const float StageHalfWidth = 3f;   // the Game scene's side walls' inner faces
-
-    public GameTests() { BaseScriptableObject<GameParam>.Load("ScriptableObjects/GameParam"); }
-    public void Dispose() { BaseScriptableObject<GameParam>.Load("ScriptableObjects/GameParam"); }
 
     static GameParam Param { get { return GameParam.Entity; } }
 
-    static Harness Session(bool highQuality = true)
+    /// <summary>The player on the Game scene, GameParam changed by param before it is built.</summary>
+    static Harness Session(Action<GameParam> param = null, bool highQuality = true)
     {
-        var h = new Harness("Game", 1, null, "--language", "English");
+        var h = new Harness("Game", null, param, "--language", "English");
         // The graphics option as saved by the option window, read when the session sets up.
-        Singleton<SaveSystem>.Instance.GetData().GraphicsQuality = highQuality;
+        SaveData.GraphicsQuality = highQuality;
         return h;
     }
 
-    static T Get<T>(object o, string field)
-    {
-        return (T)o.GetType().GetField(field, Any).GetValue(o);
-    }
+    /// <summary>The volley is over: the session has gone on from the shot and the attack.</summary>
+    static bool VolleyOver() { return GamePhase() != "PHASE_SHOT" && GamePhase() != "PHASE_ATTACK"; }
 
-    static int Phase()
-    {
-        var game = UnityEngine.Object.FindObjectOfType<Game>();
-        return game == null ? -1 : (int)typeof(BasePhaseBehaviour).GetMethod("GetCurrentPhase", Any).Invoke(game, null);
-    }
-
-    static List<EnemyBase> Enemies() { return Get<List<EnemyBase>>(EnemyManager.Instance, "enemyList"); }
-    static List<Ball> Balls() { return Get<List<Ball>>(BallManager.Instance, "ballList"); }
-    static bool ShotEnabled() { return Phase() == PhaseShot && Get<bool>(BallManager.Instance, "shotEnable"); }
-    static LineRenderer ShotLine() { return Get<LineRenderer>(ShotUI.Instance, "lineRender"); }
-    static Vector3[] LinePoints() { return Get<Vector3[]>(ShotLine(), "points"); }
-    static Es.InkPainter.InkCanvas Floor() { return Get<Es.InkPainter.InkCanvas>(BloodPainter.Instance, "targetCanvas"); }
-    static string CoinText() { return Get<UnityEngine.UI.Text>(HeaderUI.Instance, "coinText").text; }
+    static List<EnemyBase> Enemies() { return Field<List<EnemyBase>>(EnemyManager.Instance, "enemyList"); }
+    static List<Ball> Balls() { return Field<List<Ball>>(BallManager.Instance, "ballList"); }
+    static bool ShotEnabled() { return GamePhase() == "PHASE_SHOT" && Field<bool>(BallManager.Instance, "shotEnable"); }
+    static LineRenderer ShotLine() { return Field<LineRenderer>(ShotUI.Instance, "lineRender"); }
+    static Vector3[] LinePoints() { return Field<Vector3[]>(ShotLine(), "points"); }
+    static Es.InkPainter.InkCanvas Floor() { return Field<Es.InkPainter.InkCanvas>(BloodPainter.Instance, "targetCanvas"); }
+    static string CoinText() { return Field<UnityEngine.UI.Text>(HeaderUI.Instance, "coinText").text; }
     static SystemSaveData SavedOnDisk() { return new SaveSystem().GetData(); }
 
     static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f)
@@ -131,7 +118,7 @@ public class GameTests : IDisposable
             Ball firstBack = null;
             float firstBackX = float.NaN;
             bool movingAtEnd = false;
-            Assert.True(Watch(h, () => Phase() > PhaseAttack, () =>
+            Assert.True(Watch(h, VolleyOver, () =>
             {
                 foreach (var b in Balls())
                 {
@@ -145,7 +132,7 @@ public class GameTests : IDisposable
                     lastVelocity[b] = v;
                     if (firstBack == null && b.NextBallFlag) { firstBack = b; firstBackX = p.x; }
                 }
-                if (Phase() > PhaseAttack) movingAtEnd = BallManager.Instance.GetActiveCount() > 0;
+                if (VolleyOver()) movingAtEnd = BallManager.Instance.GetActiveCount() > 0;
             }, 15));
             Assert.Equal(3, launch.Count);
             Assert.Equal(3, launch.Values.Select(l => l.time).Distinct().Count());
@@ -170,13 +157,11 @@ public class GameTests : IDisposable
     public void HitsTakeHpKillsDropSavedCoinsRaiseTheComboAndPaintBloodThatTheCleanerFadesEveryOtherStep()
     {
         // Two hits a zombie, a coin each.
-        Param.NormalZombie.HP = 2f;
-        Param.NormalZombie.CoinDropRate = 1f;
-        using (var h = Session())
+        using (var h = Session(p => { p.NormalZombie.HP = 2f; p.NormalZombie.CoinDropRate = 1f; }))
         {
             Assert.True(h.WaitUntil(ShotEnabled, 3));
             BallManager.Instance.BallCount = 5;
-            int coins = Singleton<SaveSystem>.Instance.GetData().Coin;
+            int coins = SaveData.Coin;
             var enemies = Enemies().ToList();
 
             // Watched every frame from the release to the next turn.
@@ -204,7 +189,7 @@ public class GameTests : IDisposable
             }, seconds);
 
             h.Run("touch 320 600", "drag 300 400", "release");
-            Assert.True(until(() => Phase() > PhaseAttack, 15));
+            Assert.True(until(() => VolleyOver(), 15));
 
             // Hits: HP and gauge down, one combo and one hit sound each.
             int hits = h.Lines.Count(l => l == "sound: game_hit_light");
@@ -215,18 +200,18 @@ public class GameTests : IDisposable
             int kills = enemies.Count(e => e.HP == 0f);
             Assert.True(kills >= 1, "kills " + kills);
             Assert.True(deathAnimation);
-            Assert.Equal(coins + kills, Singleton<SaveSystem>.Instance.GetData().Coin);
+            Assert.Equal(coins + kills, SaveData.Coin);
             Assert.True(Floor().PaintCount >= kills);
             // The attack ends: the combo is kept as the best and cleared.
             Assert.Equal(0, ComboUI.Instance.GetCombo());
-            Assert.Equal(peakCombo, Get<int>(UnityEngine.Object.FindObjectOfType<Game>(), "maxCombo"));
+            Assert.Equal(peakCombo, Field<int>(UnityEngine.Object.FindObjectOfType<Game>(), "maxCombo"));
 
             // The enemy turn starts the floor clean-up: with clearSkip 1 it blends every other
             // fixed step (skipCount goes -1, 0, -1 ...; the first commit stayed at 0: issue 13.3).
             var cleaner = UnityEngine.Object.FindObjectOfType<FloorCleaner>();
             var skips = new List<int>();
-            Assert.True(until(() => Get<bool>(cleaner, "isCleaning"), 1));
-            Assert.True(until(() => { skips.Add(Get<int>(cleaner, "skipCount")); return !Get<bool>(cleaner, "isCleaning"); }, 2));
+            Assert.True(until(() => Field<bool>(cleaner, "isCleaning"), 1));
+            Assert.True(until(() => { skips.Add(Field<int>(cleaner, "skipCount")); return !Field<bool>(cleaner, "isCleaning"); }, 2));
             Assert.Contains(-1, skips);
             Assert.Contains(0, skips);
             Assert.InRange(skips.Count(s => s == -1), skips.Count / 3, skips.Count * 2 / 3);
@@ -252,26 +237,28 @@ public class GameTests : IDisposable
     {
         // Zombies on every other cell from the row before the dead line, one hit each;
         // two new zombies a turn (a flat entry curve); low graphics quality.
-        Param.StartEntryLimitZ = 2;
-        Param.StartEntryCount = 48;
-        Param.NormalZombie.HP = 1f;
-        Param.EntryCurveNormal = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(1f, 2f));
-        Param.EntryCurveMiddle = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0f));
-        using (var h = Session(highQuality: false))
+        using (var h = Session(p =>
+        {
+            p.StartEntryLimitZ = 2;
+            p.StartEntryCount = 48;
+            p.NormalZombie.HP = 1f;
+            p.EntryCurveNormal = new AnimationCurve(new Keyframe(0f, 2f), new Keyframe(1f, 2f));
+            p.EntryCurveMiddle = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 0f));
+        }, highQuality: false))
         {
             Assert.True(h.WaitUntil(ShotEnabled, 3));
             BallManager.Instance.BallCount = 5;
             var before = Enemies().ToDictionary(e => e, e => e.gridZ);
             h.Run("touch 320 600", "drag 320 400", "release");
-            Assert.True(h.WaitUntil(() => Phase() > PhaseAttack, 10));
+            Assert.True(h.WaitUntil(() => VolleyOver(), 10));
 
             // Kills, but no blood at low quality: the paint layer is off.
-            int combo = Get<int>(UnityEngine.Object.FindObjectOfType<Game>(), "maxCombo");
+            int combo = Field<int>(UnityEngine.Object.FindObjectOfType<Game>(), "maxCombo");
             int kills = before.Keys.Count(e => e.HP == 0f);
             Assert.True(kills >= 3 && combo >= 3, "kills " + kills + " combo " + combo);
             Assert.False(Floor().gameObject.activeInHierarchy);
             Assert.Equal(0, Floor().PaintCount);
-            Assert.True(h.WaitUntil(() => Phase() == PhaseEnemy, 1));
+            Assert.True(h.WaitUntil(() => GamePhase() == "PHASE_ENEMY", 1));
 
             // The survivors step one row forward; two new zombies wait hidden on the entry rows.
             // (a pooled zombie may come back as a new one: the new ones are those still hidden)
@@ -283,7 +270,7 @@ public class GameTests : IDisposable
                 Assert.InRange(e.ActivePos, Param.EnemyEntryLineZ, Param.EnemyEntryMaxZ);
                 Assert.False(e.GetComponent<BoxCollider>().enabled);
             }
-            Assert.True(h.WaitUntil(() => Phase() == PhaseGameOver, 3));
+            Assert.True(h.WaitUntil(() => GamePhase() == "PHASE_GAME_OVER", 3));
             foreach (var e in Enemies().Where(e => e.ActivePos == 0))
             {
                 Assert.Equal(before[e] - 1, e.gridZ);
@@ -303,8 +290,8 @@ public class GameTests : IDisposable
             // The result: the old best, then the score (a touch skips its count-up) and the
             // combo counting up; both new records, saved.
             var result = UnityEngine.Object.FindObjectOfType<ResultWindow>();
-            var module = Get<ResultModule>(result, "resultModule");
-            Assert.True(h.WaitUntil(() => Phase() == PhaseResult && !module.IsOpenAnimation && module.gameObject.activeInHierarchy, 5));
+            var module = Field<ResultModule>(result, "resultModule");
+            Assert.True(h.WaitUntil(() => GamePhase() == "PHASE_RESULT" && !module.IsOpenAnimation && module.gameObject.activeInHierarchy, 5));
             Assert.Equal("0", module.HighScoreText.text);
             Assert.Equal("0", module.BestComboText.text);
             Assert.Equal("0", module.ScoreText.text);
@@ -335,12 +322,11 @@ public class GameTests : IDisposable
     public void AQuickEntryOnAnEmptyFieldLandsOnItsGridRow()
     {
         // No first zombies: the first enemy turn finds the field empty and drops new ones in.
-        Param.StartEntryCount = 0;
-        using (var h = Session())
+        using (var h = Session(p => p.StartEntryCount = 0))
         {
             Assert.True(h.WaitUntil(ShotEnabled, 3));
             h.Run("touch 320 600", "drag 320 400", "release");
-            Assert.True(h.WaitUntil(() => Phase() == PhaseEnemy, 8));
+            Assert.True(h.WaitUntil(() => GamePhase() == "PHASE_ENEMY", 8));
             // (the quick entries wait on their own row; the turn's usual entries on rows behind it)
             var dropped = Enemies().Where(e => e.ActivePos != 0 && e.ActivePos == e.gridZ).ToList();
             Assert.InRange(dropped.Count, Param.EnemyZeroEntryMin, Param.EnemyZeroEntryMax);

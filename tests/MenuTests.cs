@@ -15,7 +15,7 @@ public class MenuTests
     /// <summary>The player opened on the Menu scene (a fresh --data folder unless dataDir is given).</summary>
     static Harness Menu(string dataDir = null)
     {
-        return new Harness("Menu", 1, dataDir, English);
+        return new Harness("Menu", dataDir, English);
     }
 
     /// <summary>Waits out the fade and the intro; the menu then takes input.</summary>
@@ -24,17 +24,10 @@ public class MenuTests
         Assert.Contains("button StartButton", h.Run("wait 2", "show"));
     }
 
-    static SystemSaveData Save { get { return Singleton<SaveSystem>.Instance.GetData(); } }
-
-    static string NewDir()
-    {
-        return Path.Combine(Path.GetTempPath(), "quavonor-menu-" + Guid.NewGuid().ToString("N"));
-    }
-
     [Fact]
     public void EntryFromTitleShowsCoinsScoresAndLoadsTheInterstitial()
     {
-        using (var h = new Harness("Logo", 1, null, English))
+        using (var h = new Harness("Logo", null, English))
         {
             h.Run("wait 5", "click TapStartButton", "wait 4");
             Assert.Contains("scene loaded: Menu", h.Lines);
@@ -67,7 +60,7 @@ public class MenuTests
             screen = h.Run("show");
             Assert.Contains("text CoinText: 100", screen);
             Assert.Contains("text ItemInfo: Buy items with coins\\nfor your next game.", screen);
-            Assert.Equal(100, Save.Coin);
+            Assert.Equal(100, Harness.SaveData.Coin);
         }
     }
 
@@ -80,8 +73,8 @@ public class MenuTests
             h.Run("click Item3", "click Item4", "wait 0.5", "click StartButton");
             Assert.Contains("sound: menu_start", h.Lines);
             Assert.True(h.WaitFor("scene loaded: Game"));
-            Assert.Equal(55, Save.Coin);                     // 100 - 25 - 20
-            Assert.Equal(1, Save.GameCount);
+            Assert.Equal(55, Harness.SaveData.Coin);                     // 100 - 25 - 20
+            Assert.Equal(1, Harness.SaveData.GameCount);
             Assert.Equal(10, GlobalData.AddBallCount);
         }
     }
@@ -91,7 +84,7 @@ public class MenuTests
     {
         using (var h = Menu())
         {
-            Save.Coin = 5;
+            Harness.SaveData.Coin = 5;
             WaitMenu(h);
             h.Run("click Item1", "wait 0.5");
             Assert.Contains("text CoinText: -5", h.Run("show"));
@@ -101,16 +94,16 @@ public class MenuTests
             h.Run("click BtnYes", "wait 3");
             Assert.Contains("ad: rewarded video shown", h.Lines);
             Assert.DoesNotContain("scene loaded: Game", h.Lines);
-            Assert.Equal(35, Save.Coin);
+            Assert.Equal(35, Harness.SaveData.Coin);
         }
     }
 
     [Fact]
     public void MovieAddsCoinsWithThePopupSavedForTheNextRun()
     {
-        string dir = NewDir();
-        try
+        using (var data = new TempDir())
         {
+            string dir = data.Path;
             using (var h = Menu(dir))
             {
                 WaitMenu(h);
@@ -137,16 +130,15 @@ public class MenuTests
                 Assert.Contains("text CoinText: 130", h.Run("show"));
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     [Fact]
     public void OptionsMuteAndLowerGraphicsSavedOnlyWhenChangedAndBackNextRun()
     {
-        string dir = NewDir();
-        string file = Path.Combine(dir, "system.sav");
-        try
+        using (var data = new TempDir())
         {
+            string dir = data.Path;
+            string file = Path.Combine(dir, "system.sav");
             using (var h = Menu(dir))
             {
                 WaitMenu(h);
@@ -176,17 +168,16 @@ public class MenuTests
                 Assert.Contains("toggle GraphicsToggle: off", screen);
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     [Fact]
     public void LoginBonusOncePerDayForANoAdsPlayer()
     {
-        string dir = NewDir();
-        try
+        using (var data = new TempDir())
         {
+            string dir = data.Path;
             // The no-ads purchase, made through the billing stand-in (the test's own call).
-            using (var h = new Harness("Main", 1, dir, English))
+            using (var h = new Harness("Main", dir, English))
             {
                 Assert.True(h.WaitUntil(() => StandInStore.IsInitialized));
                 StandInStore.NextPurchaseSucceeds = true;
@@ -199,23 +190,22 @@ public class MenuTests
                 Assert.Contains("text Message: Login bonus!\\nYou got 50 coins.", h.Run("wait 3", "show"));
                 h.Run("click BtnOk", "wait 1");
                 Assert.Contains("text CoinText: 150", h.Run("show"));
-                Assert.Equal(DateTime.Now.Date, new DateTime(Save.BeforeDate).Date);
+                Assert.Equal(DateTime.Now.Date, new DateTime(Harness.SaveData.BeforeDate).Date);
                 Assert.DoesNotContain("ad: interstitial shown", h.Lines);
             }
             using (var h = Menu(dir))
             {
                 WaitMenu(h);
                 Assert.DoesNotContain(h.Run("show"), l => l.StartsWith("text Message:"));
-                Assert.Equal(150, Save.Coin);
+                Assert.Equal(150, Harness.SaveData.Coin);
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     /// <summary>An interrupted game, written as Game.saveReboot writes it.</summary>
     static void WriteRebootData(string dir)
     {
-        using (var h = new Harness("Main", 1, dir, English))
+        using (var h = new Harness("Main", dir, English))
         {
             SaveSystem save = Singleton<SaveSystem>.Instance;
             save.GetData().Reboot = true;
@@ -232,17 +222,17 @@ public class MenuTests
     [Fact]
     public void ResumePromptYesResumesAndNoClears()
     {
-        string dir = NewDir();
-        try
+        using (var data = new TempDir())
         {
+            string dir = data.Path;
             WriteRebootData(dir);
             using (var h = Menu(dir))
             {
                 Assert.Contains("text Message: Resume the interrupted game?", h.Run("wait 3", "show"));
                 h.Run("click BtnYes");
                 Assert.True(h.WaitFor("scene loaded: Game"));
-                Assert.Equal(100, Save.Coin);
-                Assert.Equal(0, Save.GameCount);
+                Assert.Equal(100, Harness.SaveData.Coin);
+                Assert.Equal(0, Harness.SaveData.GameCount);
             }
             WriteRebootData(dir);
             using (var h = Menu(dir))
@@ -250,7 +240,7 @@ public class MenuTests
                 Assert.Contains("text Message: Resume the interrupted game?", h.Run("wait 3", "show"));
                 h.Run("click BtnNo", "wait 1");
                 Assert.Contains("button StartButton", h.Run("show"));
-                Assert.False(Save.Reboot);
+                Assert.False(Harness.SaveData.Reboot);
             }
             using (var h = Menu(dir))
             {
@@ -259,7 +249,6 @@ public class MenuTests
                 Assert.DoesNotContain(h.Run("show"), l => l.StartsWith("text Message:"));
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     [Fact]
@@ -269,12 +258,12 @@ public class MenuTests
         {
             GlobalData.CallReviewPopup = true;   // as Game's result sets it after a new best
             Assert.Contains("text Message: Are you enjoying the game?", h.Run("wait 3", "show"));
-            Assert.Equal(1, Save.ReviewCount);
+            Assert.Equal(1, Harness.SaveData.ReviewCount);
             h.Run("click BtnYes", "wait 1");
             Assert.Contains("text Message: Would you write a review in the store?", h.Run("show"));
             h.Run("click BtnYes", "wait 1");
             Assert.Contains(h.Lines, l => l.StartsWith("url: https://play.google.com/store/apps/details?id="));
-            Assert.True(Save.ReviewFlag);
+            Assert.True(Harness.SaveData.ReviewFlag);
             Assert.False(GlobalData.CallReviewPopup);
         }
     }

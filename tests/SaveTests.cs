@@ -5,37 +5,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using QuavoNor;
 using Xunit;
 
 public class SaveTests
 {
-    /// <summary>
-    /// SaveSystem is a plain singleton that reads its files when first used. Harness starts it afresh
-    /// for each run; a test that changes the files within one run restarts it here to read them again.
-    /// </summary>
-    static SaveSystem FreshSaveSystem()
-    {
-        typeof(Singleton<SaveSystem>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-        return Singleton<SaveSystem>.Instance;
-    }
-
-    static string TempDir()
-    {
-        return Path.Combine(Path.GetTempPath(), "quavonor-save-" + Guid.NewGuid().ToString("N"));
-    }
-
     [Fact]
     public void SaveAndRebootData_WrittenInOneRun_ReadBackInTheNext()
     {
-        string dir = TempDir();
-        try
+        using (var dir = new TempDir())
         {
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 var data = save.GetData();
                 data.Coin = 345;
                 data.HighScore = 1200;
@@ -58,9 +41,9 @@ public class SaveTests
                 save.SaveReboot();
             }
 
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 var data = save.GetData();
                 Assert.Equal(2, data.BootCount);
                 Assert.Equal(345, data.Coin);
@@ -86,15 +69,14 @@ public class SaveTests
                 save.SaveReboot();
             }
 
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 Assert.True(save.GetRebootData().IsNoReboot());
                 Assert.False(save.GetData().Reboot);
                 Assert.False(save.CheckRebootDate());
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     [Fact]
@@ -106,7 +88,7 @@ public class SaveTests
             Assert.True(initCoin > 0);
 
             // No files yet.
-            var save = FreshSaveSystem();
+            var save = Singleton<SaveSystem>.Instance;
             Assert.Equal(initCoin, save.GetData().Coin);
             Assert.Equal(1, save.GetData().BootCount);
             Assert.True(save.GetRebootData().IsNoReboot());
@@ -124,7 +106,7 @@ public class SaveTests
             File.WriteAllBytes(systemFile, bytes);
             File.WriteAllBytes(rebootFile, File.ReadAllBytes(rebootFile).Take(10).ToArray());
 
-            save = FreshSaveSystem();
+            save = new SaveSystem();            // reads the files as they are now
             Assert.Equal(initCoin, save.GetData().Coin);
             Assert.Equal(1, save.GetData().BootCount);
             Assert.True(save.GetRebootData().IsNoReboot());
@@ -133,7 +115,7 @@ public class SaveTests
 
             // An empty file too.
             File.WriteAllBytes(systemFile, new byte[0]);
-            Assert.Equal(initCoin, FreshSaveSystem().GetData().Coin);
+            Assert.Equal(initCoin, new SaveSystem().GetData().Coin);
 
             // Clearing used data resets every field, the high score too.
             var used = save.GetData();
@@ -146,12 +128,11 @@ public class SaveTests
     [Fact]
     public void NoAd_IsFalseUnlessThePurchasePathSetIt()
     {
-        string dir = TempDir();
-        try
+        using (var dir = new TempDir())
         {
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 Assert.False(save.GetData_NoAd());
 
                 // The flag alone, or with a key that does not match its hash, does not count.
@@ -162,9 +143,9 @@ public class SaveTests
                 Assert.False(save.GetData_NoAd());
                 save.Save();
             }
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 Assert.False(save.GetData_NoAd());
 
                 // What StoreSystem calls on a successful purchase, then its reserved save.
@@ -172,34 +153,30 @@ public class SaveTests
                 Assert.True(save.GetData_NoAd());
                 save.Save();
             }
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
-                var save = FreshSaveSystem();
+                var save = Singleton<SaveSystem>.Instance;
                 Assert.True(save.GetData_NoAd());
                 save.GetData().NoAdKey = "ZZZZZZZZZZZZ";
                 Assert.False(save.GetData_NoAd());
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     [Fact]
     public void SaveTestScene_SaveThenLoadInTheNextRun_ReadsBack1_2_3point4()
     {
-        string dir = TempDir();
-        try
+        using (var dir = new TempDir())
         {
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
                 h.Run("gui Save");
-                Assert.True(File.Exists(Path.Combine(dir, "testData.sav")));
+                Assert.True(File.Exists(Path.Combine(dir.Path, "testData.sav")));
             }
-            using (var h = new Harness("SaveTest", dataDir: dir))
+            using (var h = new Harness("SaveTest", dir.Path))
             {
                 h.Run("wait 0.1");
-                var buffer = (SaveTestMain.testData)typeof(SaveTestMain)
-                    .GetField("testBuffer", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .GetValue(UnityEngine.Object.FindObjectOfType<SaveTestMain>());
+                var buffer = Harness.Field<SaveTestMain.testData>(UnityEngine.Object.FindObjectOfType<SaveTestMain>(), "testBuffer");
                 buffer.IntData = 0;
                 buffer.IntData2 = 0;
                 buffer.FloatData = 0f;
@@ -208,7 +185,6 @@ public class SaveTests
                 Assert.Equal((1, 2, 3.4f), (buffer.IntData, buffer.IntData2, buffer.FloatData));
             }
         }
-        finally { Directory.Delete(dir, true); }
     }
 
     // ---- the rules the jobs rest on ------------------------------------------------------

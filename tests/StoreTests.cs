@@ -9,12 +9,10 @@ public class StoreTests
 {
     static Harness OpenStore(params string[] options)
     {
-        var h = new Harness("Menu", 1, null, new[] { "--language", "English" }.Concat(options).ToArray());
+        var h = new Harness("Menu", null, new[] { "--language", "English" }.Concat(options).ToArray());
         h.Run("wait 2", "click StoreButton", "wait 1");
         return h;
     }
-
-    static SystemSaveData Save { get { return Singleton<SaveSystem>.Instance.GetData(); } }
 
     [Fact]
     public void UnpaidBuyShowsBuyErrorWithItsCode()
@@ -33,7 +31,7 @@ public class StoreTests
             h.Run("click BtnOk", "wait 1");
             Assert.Contains("button StoreYes", h.Run("show"));
             Assert.False(Singleton<SaveSystem>.Instance.GetData_NoAd());
-            Assert.Equal(100, Save.Coin);
+            Assert.Equal(100, Harness.SaveData.Coin);
         }
     }
 
@@ -45,7 +43,7 @@ public class StoreTests
             h.Run("click StoreRestore", "wait 1");
             Assert.Contains("text Message: There is no purchase to restore.", h.Run("show"));
             Assert.False(Singleton<SaveSystem>.Instance.GetData_NoAd());
-            Assert.Equal(100, Save.Coin);
+            Assert.Equal(100, Harness.SaveData.Coin);
         }
     }
 
@@ -65,7 +63,7 @@ public class StoreTests
             Assert.DoesNotContain(screen, l => l.StartsWith("button StoreYes") || l.StartsWith("button StoreNo"));
             Assert.DoesNotContain(screen, l => l.StartsWith("text PriceText"));
             Assert.True(Singleton<SaveSystem>.Instance.GetData_NoAd());
-            Assert.Equal(400, Save.Coin);
+            Assert.Equal(400, Harness.SaveData.Coin);
             Assert.True(System.IO.File.Exists(System.IO.Path.Combine(h.DataDir, "system.sav")));
         }
     }

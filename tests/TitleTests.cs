@@ -1,5 +1,6 @@
-// The Logo and Title jobs, played through the player: the logo (sound, fade, its time, a touch
-// skips it), the tap to start, the share button, and the back key's quit popup in both languages.
+// The start and the Logo and Title jobs, played through the player: the first scene with the
+// resident scene beside it, the logo (sound, fade, its time, a touch skips it), the tap to start,
+// the share button, and the back key's quit popup. (English texts: MenuTests, StoreTests.)
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,11 +11,14 @@ public class TitleTests
     static float FadeRange { get { return Object.FindObjectOfType<FadeImage>().Range; } }
 
     [Fact]
-    public void LogoFadesAndGoesToTitleAfterItsTimeWhereTheTapLoadsMenu()
+    public void LogoLoadsWithTheResidentSceneFadesAndGoesToTitleAfterItsTimeWhereTheTapLoadsMenu()
     {
         using (var h = new Harness("Logo"))
         {
             Assert.Contains("sound: sys_ci", h.Run("wait 0.25"));
+            Assert.Contains("scene loaded: Logo", h.Lines);
+            Assert.Contains("scene loaded: Main", h.Lines);
+            Assert.Contains(h.Run("show"), l => l.StartsWith("scenes: ") && l.Contains("Logo") && l.Contains("Main"));
             Assert.InRange(FadeRange, 0.1f, 0.9f);                // the fade is uncovering the logo
             h.Run("wait 3.5");                                    // fade 0.5 + min 1 + wait 2, then fade 0.5
             Assert.DoesNotContain("scene loaded: Title", h.Lines);
@@ -69,15 +73,6 @@ public class TitleTests
             Assert.Contains("button TapStartButton", screen);
 
             Assert.Contains("quit", h.Run("key back", "wait 0.5", "click BtnYes", "wait 1"));
-        }
-    }
-
-    [Fact]
-    public void EnglishShowsTheEnglishQuitText()
-    {
-        using (var h = new Harness("Title", 1, null, "--language", "English"))
-        {
-            Assert.Contains("text Message: Quit the game?", h.Run("wait 1", "key back", "wait 0.5", "show"));
         }
     }
 }

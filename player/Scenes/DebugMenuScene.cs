@@ -13,11 +13,7 @@ public static class DebugMenuScene
 {
     public static void Build()
     {
-        var cameraGo = Kit.Obj("UICamera");
-        cameraGo.transform.localPosition = new Vector3(0f, 0f, -10f);
-        var camera = cameraGo.AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = 5.68f;                     // 1136 px / 2 at 100 px per unit
+        var camera = Kit.UICamera();
         Kit.Add<TouchPanel>(Kit.Obj("TouchPanel"), ("targetCamera", camera));
 
         var canvas = Kit.Canvas("DebugMenuCanvas");

@@ -79,7 +79,7 @@ public static class GamePrefabs
     }
 
     /// <summary>A unit quad mesh (four corners with uv), the placeholder model.</summary>
-    public static Mesh Quad(string name)
+    static Mesh Quad(string name)
     {
         var mesh = new Mesh();
         mesh.name = name;
@@ -96,7 +96,7 @@ public static class GamePrefabs
         return r;
     }
 
-    public static GameObject Child(string name, GameObject parent, Vector3 localPos)
+    static GameObject Child(string name, GameObject parent, Vector3 localPos)
     {
         var go = Kit.Obj(name, parent.transform);
         go.transform.localPosition = localPos;
@@ -147,7 +147,7 @@ public static class GamePrefabs
     /// state carries EnemyAnimationState Anim=Dead and leaves to idle at its end; the boss adds
     /// the state its entry event plays.
     /// </summary>
-    public static RuntimeAnimatorController EnemyController(bool boss, float deadTime)
+    static RuntimeAnimatorController EnemyController(bool boss, float deadTime)
     {
         var c = new RuntimeAnimatorController();
         c.AddParameter("State", AnimatorControllerParameterType.Int);
@@ -194,7 +194,7 @@ public static class GamePrefabs
     /// child whose renderer is EnemyBase.meshRenderer (the normal zombie's has two materials, the
     /// second tinted per period).
     /// </summary>
-    public static T Enemy<T>(string name, float scale, Color color, float deadTime, bool boss = false) where T : EnemyBase
+    static T Enemy<T>(string name, float scale, Color color, float deadTime, bool boss = false) where T : EnemyBase
     {
         var root = Engine.Prefab(() =>
         {
@@ -205,14 +205,25 @@ public static class GamePrefabs
             var box = go.AddComponent<BoxCollider>();
             box.size = new Vector3(1f, 1.6f, 1f);
             box.center = new Vector3(0f, 0.8f, 0f);
-            var anim = go.AddComponent<Animator>();
-            anim.runtimeAnimatorController = EnemyController(boss, deadTime);
+            var anim = Kit.Animator(go, EnemyController(boss, deadTime));
             var model = Child("Model", go, Vector3.zero);
             var renderer = Model(model, Mat(name + "_Body", new Color(0.5f, 0.5f, 0.5f)), Mat(name + "_Skin", color));
             Kit.Add<T>(go, ("meshRenderer", renderer));
             return go;
         });
         return root.GetComponent<T>();
+    }
+
+    /// <summary>
+    /// Sets the four zombie prefab fields that EnemyManager and the game's TestModelScene both
+    /// hold (normalZombiePrefab, middleZombiePrefab, bossZombiePrefab, goldZombiePrefab).
+    /// </summary>
+    public static void SetZombies(Component target)
+    {
+        Kit.Set(target, "normalZombiePrefab", Enemy<EnemyZombieNormal>("NormalZombie", 1f, new Color(0.4f, 0.7f, 0.3f), 1.0f));
+        Kit.Set(target, "middleZombiePrefab", Enemy<EnemyZombieMiddle>("MiddleZombie", 2f, new Color(0.3f, 0.5f, 0.3f), 1.5f));
+        Kit.Set(target, "bossZombiePrefab", Enemy<EnemyZombieBoss>("BossZombie", 3f, new Color(0.5f, 0.2f, 0.2f), 2.0f, true));
+        Kit.Set(target, "goldZombiePrefab", Enemy<EnemyZombieGold>("GoldZombie", 1f, new Color(1f, 0.8f, 0.1f), 1.2f));
     }
 
     /// <summary>An HP gauge: a back plate and two bars (the trailing back bar and the front bar).</summary>
@@ -261,7 +272,7 @@ public static class GamePrefabs
             var col = go.AddComponent<SphereCollider>();
             col.isTrigger = true;
             col.radius = 0.5f;
-            go.AddComponent<Animator>().runtimeAnimatorController = ItemController();
+            Kit.Animator(go, ItemController());
             var body = Model(Child("Body", go, Vector3.zero), Mat("Bomb", Color.black));
             var light = Model(Child("Light", go, new Vector3(0f, 0.5f, 0f)), Mat("BombLight", Color.red));
             var range = Child("Range", go, Vector3.zero);
@@ -293,7 +304,7 @@ public static class GamePrefabs
             col.isTrigger = true;
             col.size = new Vector3(0.6f, 1f, 0.6f);
             col.center = new Vector3(0f, 0.5f, 0f);
-            go.AddComponent<Animator>().runtimeAnimatorController = ItemController();
+            Kit.Animator(go, ItemController());
             Model(Child("Model", go, Vector3.zero), Mat(name, color));
             Kit.Add<T>(go);
             return go;
@@ -341,7 +352,7 @@ public static class GamePrefabs
             var turn = Kit.Text("TurnText", go.transform, "1");
             var c = new RuntimeAnimatorController();
             c.AddState("In", 1.5f, false, Kit.State(QuavoNor.AnimationState.In));
-            go.AddComponent<Animator>().runtimeAnimatorController = c;
+            Kit.Animator(go, c);
             Kit.Add<TelopModule_Parade>(go, ("turnText", turn));
             return go;
         }));
@@ -349,14 +360,14 @@ public static class GamePrefabs
         {
             var go = Kit.UI("Telop_GameOver");
             Kit.Text("GameOverText", go.transform, "GAME OVER");
-            go.AddComponent<Animator>().runtimeAnimatorController = Kit.WindowController("State", 1f, 0.5f);
+            Kit.Animator(go, Kit.WindowController(1f, 0.5f));
             return go;
         }));
         Resources.Register(TelopGameEndPath, Engine.Prefab(() =>
         {
             var go = Kit.UI("Telop_GameEnd");
             Kit.Text("GameEndText", go.transform, "GAME END");
-            go.AddComponent<Animator>().runtimeAnimatorController = Kit.WindowController("State", 1f, 0.5f);
+            Kit.Animator(go, Kit.WindowController(1f, 0.5f));
             return go;
         }));
     }

@@ -155,8 +155,7 @@ public static class GameScene
 
         var warning = Kit.Image("WarningMask", gameCanvas.transform);
         warning.color = new Color(1f, 0f, 0f, 0.3f);
-        var warningAnim = warning.gameObject.AddComponent<Animator>();
-        warningAnim.runtimeAnimatorController = Kit.WindowController("State", 0.3f, 0.3f);
+        var warningAnim = Kit.Animator(warning.gameObject, Kit.WindowController(0.3f, 0.3f));
         Kit.Add<WarningMask>(warning.gameObject, ("anim", warningAnim));
 
         var telopCanvas = ScreenCanvas("TelopCanvas");
@@ -180,15 +179,12 @@ public static class GameScene
             ("InitBallCount", 1), ("ballShotPosZ", BallShotPosZ), ("counterUI", counterUI),
             ("ballDefaultRotate", Vector3.zero));
 
-        Kit.Add<EnemyManager>(Kit.Obj("EnemyManager"),
-            ("normalZombiePrefab", GamePrefabs.Enemy<EnemyZombieNormal>("NormalZombie", 1f, new Color(0.4f, 0.7f, 0.3f), 1.0f)),
-            ("middleZombiePrefab", GamePrefabs.Enemy<EnemyZombieMiddle>("MiddleZombie", 2f, new Color(0.3f, 0.5f, 0.3f), 1.5f)),
-            ("bossZombiePrefab", GamePrefabs.Enemy<EnemyZombieBoss>("BossZombie", 3f, new Color(0.5f, 0.2f, 0.2f), 2.0f, true)),
-            ("goldZombiePrefab", GamePrefabs.Enemy<EnemyZombieGold>("GoldZombie", 1f, new Color(1f, 0.8f, 0.1f), 1.2f)),
+        var enemyManager = Kit.Add<EnemyManager>(Kit.Obj("EnemyManager"),
             ("hpGaugePrefab", GamePrefabs.Gauge("HpGauge", 40f)),
             ("hpGaugeBossPrefab", GamePrefabs.Gauge("HpGaugeBoss", 120f)),
             ("hpGaugeCanvas", gaugeCanvas),
             ("EntryBorderLeft", colL), ("EntryBorderRight", colR));
+        GamePrefabs.SetZombies(enemyManager);
 
         Kit.Add<GimmickManager>(Kit.Obj("GimmickManager"),
             ("bombPrefab", GamePrefabs.Bomb()),
@@ -208,8 +204,7 @@ public static class GameScene
         cover.color = new Color(0f, 0f, 0f, 0.5f);
         var coin = Kit.UI("Coin", header.transform);
         coin.transform.localPosition = new Vector3(200f, 0f, 0f);
-        var coinAnim = coin.AddComponent<Animator>();
-        coinAnim.runtimeAnimatorController = CoinController();
+        var coinAnim = Kit.Animator(coin, CoinController());
         var coinText = Kit.Text("CoinText", coin.transform, "0");
         coin.SetActive(false);
         Kit.Add<CoinCounter>(header);
@@ -220,10 +215,7 @@ public static class GameScene
 
         // ---- filter, result and continue windows -----------------------------------------
         var filterCanvas = ScreenCanvas("FilterCanvas");
-        var filter = Kit.Image("Filter", filterCanvas.transform);
-        filter.color = new Color(0f, 0f, 0f, 0.6f);
-        var filterComp = Kit.Add<Filter>(filter.gameObject);
-        filter.gameObject.SetActive(false);
+        var filter = Kit.Filter(filterCanvas.transform, 0.6f);
 
         var resultCanvas = ScreenCanvas("ResultCanvas");
         var resultModule = ResultModule(resultCanvas.transform);
@@ -235,7 +227,7 @@ public static class GameScene
         var gameGo = Kit.Obj("Game");
         var level = Kit.Add<LevelManager>(gameGo);
         Kit.Add<Game>(gameGo, ("levelManager", level), ("gridLine", gridLine), ("telopParent", telopParent),
-            ("resultWindow", resultWindow), ("filter", filterComp),
+            ("resultWindow", resultWindow), ("filter", filter),
             ("gameOverCameraPos", new Vector3(0f, 6f, -4f)), ("gameOverCameraRot", new Vector3(28f, 0f, 0f)));
     }
 
@@ -299,8 +291,7 @@ public static class GameScene
     {
         var go = Kit.UI("ResultModule", parent);
         go.transform.localPosition = new Vector3(0f, 100f, 0f);
-        var anim = go.AddComponent<Animator>();
-        anim.runtimeAnimatorController = Kit.WindowController("State", 0.5f, 0.3f);
+        var anim = Kit.Animator(go, Kit.WindowController(0.5f, 0.3f));
         Kit.Text("ScoreLabel", go.transform, "SCORE");
         var score = Kit.Text("ScoreText", go.transform, "0");
         Kit.Text("HighScoreLabel", go.transform, "BEST");
@@ -311,12 +302,10 @@ public static class GameScene
         var bestCombo = Kit.Text("BestComboText", go.transform, "0");
         var newRecord = Kit.UI("NewRecord", go.transform);
         Kit.Text("NewRecordText", newRecord.transform, "NEW RECORD");
-        var newRecordAnim = newRecord.AddComponent<Animator>();
-        newRecordAnim.runtimeAnimatorController = NewRecordController();
+        var newRecordAnim = Kit.Animator(newRecord, NewRecordController());
         var newCombo = Kit.UI("NewCombo", go.transform);
         Kit.Text("NewComboText", newCombo.transform, "NEW RECORD");
-        var newComboAnim = newCombo.AddComponent<Animator>();
-        newComboAnim.runtimeAnimatorController = NewRecordController();
+        var newComboAnim = Kit.Animator(newCombo, NewRecordController());
         var ok = Kit.Button("ResultOkButton", go.transform, "OK");
         return Kit.Add<ResultModule>(go, ("ScoreText", score), ("HighScoreText", high), ("NewRecordAnim", newRecordAnim),
             ("ComboText", combo), ("BestComboText", bestCombo), ("NewComboAnim", newComboAnim), ("Anim", anim),
@@ -327,14 +316,12 @@ public static class GameScene
     {
         var go = Kit.UI("ContinueModule", parent);
         go.transform.localPosition = new Vector3(0f, -250f, 0f);
-        var anim = go.AddComponent<Animator>();
-        anim.runtimeAnimatorController = Kit.WindowController("State", 0.5f, 0.3f);
+        var anim = Kit.Animator(go, Kit.WindowController(0.5f, 0.3f));
         var timer = Kit.Image("TimerImage", go.transform);
         timer.fillAmount = 1f;
         var timerText = Kit.Text("TimerText", go.transform, "10");
         var contText = Kit.Text("ContinueText", go.transform, "");
-        var localize = Kit.Add<LocalizeText>(contText.gameObject,
-            ("messageData", Resources.Load<MsgSystem>("ScriptableObjects/MsgSystem")), ("labelName", "PopupContinue"));
+        var localize = Kit.Localize(contText, MsgSystem.Label.PopupContinue);
         var yes = Kit.Button("ContinueYesButton", go.transform, "YES");
         var no = Kit.Button("ContinueNoButton", go.transform, "NO");
         return Kit.Add<ContinueModule>(go, ("Anim", anim), ("TimerImage", timer), ("TimerText", timerText),

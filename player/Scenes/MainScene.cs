@@ -16,12 +16,8 @@ public static class MainScene
             ("resolution", new Vector2(640f, 1136f)));
 
         // The UI camera; the touch panel and tap effects work in its space.
-        var cameraGo = Kit.Obj("UICamera");
-        cameraGo.transform.localPosition = new Vector3(0f, 0f, -10f);
-        var camera = cameraGo.AddComponent<Camera>();
-        camera.orthographic = true;
-        camera.orthographicSize = 5.68f;                     // 1136 px / 2 at 100 px per unit
-        Kit.Add<AspectCamera>(cameraGo, ("marginAspectRate", 0.01f));
+        var camera = Kit.UICamera();
+        Kit.Add<AspectCamera>(camera.gameObject, ("marginAspectRate", 0.01f));
 
         // The system canvas.
         var canvas = Kit.Canvas("SystemCanvas");
@@ -80,8 +76,7 @@ public static class MainScene
             var root = Kit.UI("PopupRoot");
             var window = Kit.UI("PopupWindow", root.transform);
             Kit.Image("Frame", window.transform);
-            var animator = window.AddComponent<Animator>();
-            animator.runtimeAnimatorController = Kit.WindowController("State");
+            var animator = Kit.Animator(window, Kit.WindowController());
             var message = Kit.Text("Message", window.transform);
             var localize = Kit.Add<LocalizeText>(message.gameObject);
 

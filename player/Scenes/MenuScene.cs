@@ -13,7 +13,6 @@ public static class MenuScene
 {
     public static void Build()
     {
-        var msg = Resources.Load<MsgSystem>("ScriptableObjects/MsgSystem");
         var items = BaseScriptableObject<GameParam>.Entity.ShopItems;
 
         // ---- the menu's contents ---------------------------------------------------------
@@ -21,8 +20,7 @@ public static class MenuScene
         Kit.Image("Background", canvas.transform);
 
         var contents = Kit.UI("Contents", canvas.transform);
-        var contentsAnimator = contents.AddComponent<Animator>();
-        contentsAnimator.runtimeAnimatorController = ContentsController();
+        var contentsAnimator = Kit.Animator(contents, ContentsController());
 
         var coinText = Kit.Text("CoinText", Panel("Coin", contents.transform, 0f, 500f), "0");
         var scoreText = Kit.Text("HighScoreText", Panel("HighScore", contents.transform, 0f, 380f, "High Score"), "0");
@@ -45,7 +43,7 @@ public static class MenuScene
         itemInfo.transform.localPosition = new Vector3(0f, -120f, 0f);
         Kit.Add<ItemShop>(shop,
             ("itemButtons", modules),
-            ("infoText", Localize(itemInfo, msg, MsgSystem.Label.ItemInfoInit)));
+            ("infoText", Kit.Localize(itemInfo, MsgSystem.Label.ItemInfoInit)));
 
         // The menu buttons.
         var start = Kit.Button("StartButton", contents.transform);
@@ -61,19 +59,15 @@ public static class MenuScene
 
         // The blood splash over the menu when a game starts.
         var blood = Kit.Image("Blood", canvas.transform).gameObject;
-        var bloodAnimator = blood.AddComponent<Animator>();
-        bloodAnimator.runtimeAnimatorController = BloodController();
+        var bloodAnimator = Kit.Animator(blood, BloodController());
 
-        // The filter behind the windows (Filter.On/Off show and hide it); hidden at first.
-        var filterGo = Kit.Image("Filter", canvas.transform).gameObject;
-        filterGo.GetComponent<Image>().color = new Color(0f, 0f, 0f, 0.5f);
-        var filter = Kit.Add<Filter>(filterGo);
-        filterGo.SetActive(false);
+        // The filter behind the windows (Filter.On/Off show and hide it).
+        var filter = Kit.Filter(canvas.transform, 0.5f);
 
         // The coin counter the Menu shows in CoinText (found by CoinCounter.Instance).
         Kit.Add<CoinCounter>(Kit.Obj("CoinCounter"));
 
-        var storeWindow = StoreWindow(msg);
+        var storeWindow = StoreWindow();
         var optionWindow = OptionWindow();
 
         Kit.Add<Menu>(Kit.Obj("Menu"),
@@ -95,14 +89,13 @@ public static class MenuScene
     /// The store window on its own canvas: the no-ads offer (info text with the coins it gives),
     /// its price, Yes (buy) / No, Back (sold out) and Restore (iOS and macOS only).
     /// </summary>
-    static StoreWindow StoreWindow(MsgSystem msg)
+    static StoreWindow StoreWindow()
     {
         var canvas = Kit.Canvas("StoreCanvas");
         var window = Kit.UI("StoreWindow", canvas.transform);
         Kit.Image("Frame", window.transform);
         Kit.Text("StoreTitle", window.transform, "STORE");
-        var anim = window.AddComponent<Animator>();
-        anim.runtimeAnimatorController = Kit.WindowController("State");
+        var anim = Kit.Animator(window, Kit.WindowController());
 
         var info = Kit.Text("StoreInfo", window.transform);
         var price = Kit.UI("Price", window.transform);
@@ -121,7 +114,7 @@ public static class MenuScene
         return Kit.Add<StoreWindow>(window,
             ("BtnYes", yes), ("BtnNo", no), ("BtnBack", back), ("BtnRestore", restore),
             ("ParentCanvas", canvas),
-            ("infoText", Localize(info, msg, MsgSystem.Label.StoreBuyNoAd)),
+            ("infoText", Kit.Localize(info, MsgSystem.Label.StoreBuyNoAd)),
             ("priceText", priceText),
             ("priceObject", price));
     }
@@ -133,8 +126,7 @@ public static class MenuScene
         var window = Kit.UI("OptionWindow", canvas.transform);
         Kit.Image("Frame", window.transform);
         Kit.Text("OptionTitle", window.transform, "OPTION");
-        var anim = window.AddComponent<Animator>();
-        anim.runtimeAnimatorController = Kit.WindowController("State");
+        var anim = Kit.Animator(window, Kit.WindowController());
 
         var sound = Kit.Toggle("SoundToggle", window.transform, true);
         sound.transform.localPosition = new Vector3(0f, 100f, 0f);
@@ -157,11 +149,6 @@ public static class MenuScene
         go.transform.localPosition = new Vector3(x, y, 0f);
         if (caption != null) Kit.Text(name + "Caption", go.transform, caption);
         return go.transform;
-    }
-
-    static LocalizeText Localize(Text text, MsgSystem msg, MsgSystem.Label label)
-    {
-        return Kit.Add<LocalizeText>(text.gameObject, ("messageData", msg), ("labelName", label.ToString()));
     }
 
     /// <summary>

@@ -26,13 +26,10 @@ public static class TestModelScene
         var sub = Kit.Button("SubNormal", canvas.transform);
         var count = Kit.Text("CountText", canvas.transform, "0");
 
-        Kit.Add<QuavoNor.TestModelScene>(Kit.Obj("TestModelScene"),
-            ("normalZombiePrefab", GamePrefabs.Enemy<EnemyZombieNormal>("NormalZombie", 1f, new Color(0.4f, 0.7f, 0.3f), 1.0f)),
-            ("middleZombiePrefab", GamePrefabs.Enemy<EnemyZombieMiddle>("MiddleZombie", 2f, new Color(0.3f, 0.5f, 0.3f), 1.5f)),
-            ("bossZombiePrefab", GamePrefabs.Enemy<EnemyZombieBoss>("BossZombie", 3f, new Color(0.5f, 0.2f, 0.2f), 2.0f, true)),
-            ("goldZombiePrefab", GamePrefabs.Enemy<EnemyZombieGold>("GoldZombie", 1f, new Color(1f, 0.8f, 0.1f), 1.2f)),
+        var scene = Kit.Add<QuavoNor.TestModelScene>(Kit.Obj("TestModelScene"),
             ("AddNormal", add),
             ("SubNormal", sub),
             ("CountText", count));
+        GamePrefabs.SetZombies(scene);
     }
 }

@@ -12,8 +12,7 @@ public static class TitleScene
         Kit.Image("TitleImage", canvas.transform);
 
         var tapStart = Kit.Button("TapStartButton", canvas.transform);
-        var tapAnim = tapStart.gameObject.AddComponent<Animator>();
-        tapAnim.runtimeAnimatorController = TapStartController();
+        var tapAnim = Kit.Animator(tapStart.gameObject, TapStartController());
 
         Kit.Add<VersionText>(Kit.Text("VersionText", canvas.transform).gameObject);
 

@@ -19,7 +19,7 @@ namespace DG.Tweening
             return new ValueTweener(null, duration, tw =>
             {
                 float from = getter();
-                float to = tw.IsRelative ? from + endValue : endValue;
+                float to = tw.relative ? from + endValue : endValue;
                 return f => setter(from + (to - from) * f);
             });
         }
@@ -29,7 +29,7 @@ namespace DG.Tweening
             return new ValueTweener(null, duration, tw =>
             {
                 int from = getter();
-                int to = tw.IsRelative ? from + endValue : endValue;
+                int to = tw.relative ? from + endValue : endValue;
                 return f => setter((int)Math.Round(from + (to - from) * (double)f, MidpointRounding.AwayFromZero));
             });
         }
@@ -50,7 +50,7 @@ namespace DG.Tweening
             return new ValueTweener(target, duration, tw =>
             {
                 Vector3 from = local ? target.localPosition : target.position;
-                Vector3 to = tw.IsRelative ? from + endValue : endValue;
+                Vector3 to = tw.relative ? from + endValue : endValue;
                 return f =>
                 {
                     Vector3 now = local ? target.localPosition : target.position;
@@ -96,9 +96,9 @@ namespace DG.Tweening
             return new ValueTweener(target, duration, tw =>
             {
                 Vector3 from = local ? target.localEulerAngles : target.eulerAngles;
-                Vector3 to = tw.IsRelative ? from + endValue : endValue;
+                Vector3 to = tw.relative ? from + endValue : endValue;
                 Vector3 delta = to - from;
-                bool fast = mode == RotateMode.Fast && !tw.IsRelative;
+                bool fast = mode == RotateMode.Fast && !tw.relative;
                 if (fast) delta = new Vector3(ShortAngle(delta.x), ShortAngle(delta.y), ShortAngle(delta.z));
                 return f =>
                 {
@@ -127,7 +127,7 @@ namespace DG.Tweening
             return new ValueTweener(target, duration, tw =>
             {
                 Vector3 from = target.localScale;
-                Vector3 to = tw.IsRelative ? from + endValue : endValue;
+                Vector3 to = tw.relative ? from + endValue : endValue;
                 return f =>
                 {
                     Vector3 v = from + (to - from) * f;
@@ -188,7 +188,7 @@ namespace DG.Tweening
             return new ValueTweener(target, duration, tw =>
             {
                 float from = target.fillAmount;
-                float to = tw.IsRelative ? from + endValue : endValue;
+                float to = tw.relative ? from + endValue : endValue;
                 return f => target.fillAmount = from + (to - from) * f;
             });
         }

@@ -117,8 +117,6 @@ namespace DG.Tweening
             position = 0f; runTime = 0f; cyclePos = 0f; loopsDone = 0; complete = false;
             if (started && !killed) { Rewind(); Seek(0f); }
         }
-
-        internal void MarkKilled() { killed = true; }
     }
 
     public abstract class Tweener : Tween
@@ -141,7 +139,6 @@ namespace DG.Tweening
             this.setup = setup;
         }
 
-        internal bool IsRelative { get { return relative; } }
         internal override float CycleDuration { get { return duration; } }
         internal override void Startup() { apply = setup(this); }
         internal override void Seek(float pos)
@@ -229,7 +226,7 @@ namespace DG.Tweening
             foreach (Item item in items)
             {
                 if (item.tween == null) continue;
-                item.tween.MarkKilled();
+                item.tween.killed = true;
                 if (item.tween is Sequence s) s.KillChildren();
             }
         }
@@ -269,7 +266,7 @@ namespace DG.Tweening
 
         static void Clear()
         {
-            foreach (Tween t in live) t.MarkKilled();
+            foreach (Tween t in live) t.killed = true;
             live.Clear();
         }
 
@@ -297,7 +294,7 @@ namespace DG.Tweening
 
         internal static void Kill(Tween t)
         {
-            t.MarkKilled();
+            t.killed = true;
             if (t is Sequence s) s.KillChildren();
         }
     }

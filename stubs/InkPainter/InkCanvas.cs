@@ -1,8 +1,7 @@
 // Stand-in for the InkPainter asset (Es.InkPainter.InkCanvas, Brush; Es.InkPainter.Effective.TextureMorphing),
 // as the game's blood-paint code calls it (notes/gaps.md C). Plain: nothing is drawn. InkCanvas raises
-// OnInitializedAfter with itself at its Start; Paint returns true and counts the paint (PaintCount, and the
-// last world position in LastPaintPosition); the Get*Texture calls return blank placeholder textures, one set
-// per material name; TextureMorphing.Lerp does nothing.
+// OnInitializedAfter with itself at its Start; Paint returns true and counts the paint (PaintCount); the
+// Get*Texture calls return blank placeholder textures, one set per material name; TextureMorphing.Lerp does nothing.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -26,7 +25,6 @@ namespace Es.InkPainter
         public event CanvasEvent OnInitializedAfter;
 
         public int PaintCount { get; private set; }
-        public Vector3 LastPaintPosition { get; private set; }
 
         private sealed class Textures
         {
@@ -44,7 +42,6 @@ namespace Es.InkPainter
         public bool Paint(Brush brush, Vector3 worldPos)
         {
             PaintCount++;
-            LastPaintPosition = worldPos;
             return true;
         }
 

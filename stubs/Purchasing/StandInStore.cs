@@ -33,9 +33,8 @@ namespace UnityEngine.Purchasing
 
     public class Product
     {
-        internal Product(string id, string price) { Id = id; LocalizedPriceString = price; }
+        internal Product(string price) { LocalizedPriceString = price; }
 
-        public string Id { get; private set; }
         public string LocalizedPriceString { get; private set; }
     }
 
@@ -75,7 +74,7 @@ namespace UnityEngine.Purchasing
                 if (gen != generation) return;
                 foreach (string id in ids)
                 {
-                    if (id != null && !products.ContainsKey(id)) products[id] = new Product(id, PlaceholderPrice);
+                    if (id != null && !products.ContainsKey(id)) products[id] = new Product(PlaceholderPrice);
                 }
                 IsInitialized = true;
                 if (onInitialized != null) onInitialized();
@@ -92,7 +91,7 @@ namespace UnityEngine.Purchasing
         {
             Product product = WithId(productId);
             PurchaseFailureReason reason = PurchaseFailureReason.PaymentDeclined;
-            bool success = false;
+            bool success = false, ownsPending = false;
             if (!IsInitialized) reason = PurchaseFailureReason.PurchasingUnavailable;
             else if (product == null) reason = PurchaseFailureReason.ProductUnavailable;
             else if (purchasePending) reason = PurchaseFailureReason.ExistingPurchasePending;
@@ -100,9 +99,8 @@ namespace UnityEngine.Purchasing
             {
                 success = NextPurchaseSucceeds;
                 NextPurchaseSucceeds = false;
-                purchasePending = true;
+                purchasePending = ownsPending = true;
             }
-            bool ownsPending = product != null && reason != PurchaseFailureReason.ExistingPurchasePending && IsInitialized;
             int gen = generation;
             FrameDelay.After(AnswerFrames, () =>
             {

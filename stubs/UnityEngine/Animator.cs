@@ -26,7 +26,6 @@ namespace UnityEngine
 
     public class AnimatorControllerParameter
     {
-        public AnimatorControllerParameter() { }
         public AnimatorControllerParameter(string name, AnimatorControllerParameterType type) { this.name = name; this.type = type; }
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
@@ -96,17 +95,10 @@ namespace UnityEngine
     {
         private string stateName;
         private float time;
-        private float stateLength;
-        private bool looping;
 
-        internal AnimatorStateInfo(string name, float normalizedTime, float length, bool loop)
-        {
-            stateName = name; time = normalizedTime; stateLength = length; looping = loop;
-        }
+        internal AnimatorStateInfo(string name, float normalizedTime) { stateName = name; time = normalizedTime; }
 
         public float normalizedTime { get { return time; } }
-        public float length { get { return stateLength; } }
-        public bool loop { get { return looping; } }
         public bool IsName(string name) { return stateName == name; }
     }
 
@@ -201,7 +193,6 @@ namespace UnityEngine
         }
 
         public void SetInteger(string name, int value) { Set(name, value); }
-        public void SetFloat(string name, float value) { Set(name, value); }
         public void SetBool(string name, bool value) { Set(name, value ? 1f : 0f); }
         public void SetTrigger(string name) { Set(name, 1f); }
 
@@ -224,7 +215,7 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             Run r = R;
-            if (r.controller == null || r.controller.states.Count == 0) return new AnimatorStateInfo(null, 0f, 0f, false);
+            if (r.controller == null || r.controller.states.Count == 0) return new AnimatorStateInfo(null, 0f);
             if (r.pendingPlay != null) return Info(r.pendingPlay, 0f);
             if (r.current == null) return Info(r.controller.states[0], 0f);
             return Info(r.current, r.normalizedTime);
@@ -232,7 +223,7 @@ namespace UnityEngine
 
         private static AnimatorStateInfo Info(RuntimeAnimatorController.State s, float t)
         {
-            return new AnimatorStateInfo(s.name, t, s.length, s.loop);
+            return new AnimatorStateInfo(s.name, t);
         }
 
         private void OnEnable()

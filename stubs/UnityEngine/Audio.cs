@@ -21,7 +21,6 @@ namespace UnityEngine
     public sealed class AudioSource : Behaviour
     {
         [NonSerialized] private bool playing;
-        [NonSerialized] private float delay;      // seconds left before a PlayDelayed start
         [NonSerialized] private float position;   // seconds of clip time played
 
         public AudioClip clip { get; set; }
@@ -29,20 +28,16 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public float panStereo { get; set; }
         public bool loop { get; set; }
-        public bool mute { get; set; }
 
-        /// <summary>True from Play (or PlayDelayed) until the clip ends or Stop.</summary>
+        /// <summary>True from Play until the clip ends or Stop.</summary>
         public bool isPlaying { get { return playing; } }
 
-        public void Play() { PlayDelayed(0f); }
-
-        public void PlayDelayed(float delay)
+        public void Play()
         {
             if (clip == null) return;
             playing = true;
             position = 0f;
-            this.delay = delay;
-            if (delay <= 0f) Engine.Print("sound: " + clip.name);
+            Engine.Print("sound: " + clip.name);
         }
 
         public void Stop() { playing = false; }
@@ -52,16 +47,7 @@ namespace UnityEngine
         private void Update()
         {
             if (!playing || clip == null) return;
-            float dt = Time.unscaledDeltaTime;   // audio does not follow timeScale
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f) return;
-                Engine.Print("sound: " + clip.name);
-                dt = -delay;
-                delay = 0f;
-            }
-            position += dt * Math.Abs(pitch);
+            position += Time.unscaledDeltaTime * Math.Abs(pitch);   // audio does not follow timeScale
             if (position >= clip.length)
             {
                 if (loop) position = clip.length > 0f ? position % clip.length : 0f;

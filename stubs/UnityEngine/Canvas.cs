@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Canvas, CanvasGroup, RectTransformUtility): nothing is laid out or
 // drawn. RectTransformUtility is plain: a screen point's local point is the screen point minus the rect's world
 // position (no camera projection, no scale).
-using System;
 
 namespace UnityEngine
 {
@@ -12,9 +11,7 @@ namespace UnityEngine
 
     public sealed class CanvasGroup : Behaviour
     {
-        public float alpha { get; set; } = 1f;
         public bool blocksRaycasts { get; set; } = true;
-        public bool interactable { get; set; } = true;
     }
 
     public static class RectTransformUtility

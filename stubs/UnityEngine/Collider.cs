@@ -1,9 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Collider, SphereCollider, BoxCollider): collision shapes that
-// Physics.Simulate, Physics.SphereCast and Physics.Raycast read each step. A shape follows its transform:
-// position, rotation and the product of the local scales up the hierarchy.
+// Physics.Simulate and Physics.SphereCast read. A shape follows its transform: position, rotation and lossy scale.
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         private bool m_enabled = true;
         private bool m_isTrigger;
@@ -27,31 +26,21 @@ namespace UnityEngine
         }
 
         // World shape, used by Physics.
-        internal virtual Physics.Shape GetShape() { return default(Physics.Shape); }
-
-        internal static Vector3 LossyScale(Transform t)
-        {
-            Vector3 s = Vector3.one;
-            for (; t != null; t = t.parent) s = Vector3.Scale(s, t.localScale);
-            return s;
-        }
+        internal abstract Physics.Shape GetShape();
     }
 
     public class SphereCollider : Collider
     {
         private float m_radius = 0.5f;
-        private Vector3 m_center = Vector3.zero;
 
         public float radius { get { return m_radius; } set { m_radius = value; } }
-        public Vector3 center { get { return m_center; } set { m_center = value; } }
 
         internal override Physics.Shape GetShape()
         {
             Transform t = transform;
-            Vector3 s = LossyScale(t);
-            Quaternion rot = t.rotation;
+            Vector3 s = t.lossyScale;
             float sc = Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
-            return Physics.Shape.Sphere(t.position + rot * Vector3.Scale(m_center, s), m_radius * sc);
+            return Physics.Shape.Sphere(t.position, m_radius * sc);
         }
     }
 
@@ -66,7 +55,7 @@ namespace UnityEngine
         internal override Physics.Shape GetShape()
         {
             Transform t = transform;
-            Vector3 s = LossyScale(t);
+            Vector3 s = t.lossyScale;
             Quaternion rot = t.rotation;
             Vector3 half = Vector3.Scale(m_size, s) * 0.5f;
             half = new Vector3(Mathf.Abs(half.x), Mathf.Abs(half.y), Mathf.Abs(half.z));

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.Component, UnityEngine.Behaviour): a component's object, transform and
-// sibling lookups; Behaviour.enabled sends OnEnable/OnDisable while the object is active.
-using System;
-
+// sibling lookup, tag test; Behaviour.enabled sends OnEnable/OnDisable while the object is active.
 namespace UnityEngine
 {
     public class Component : Object
@@ -17,12 +15,9 @@ namespace UnityEngine
 
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
-        public string tag { get => go.tag; set => go.tag = value; }
-        public bool CompareTag(string tag) => go.CompareTag(tag);
 
+        public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public void SendMessage(string methodName, object value = null) { go.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component

@@ -1,8 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine.Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame,
-// CustomYieldInstruction, WaitWhile, WaitUntil) and the engine's coroutine scheduler.
+// WaitWhile) and the engine's coroutine scheduler.
 // StartCoroutine runs the routine at once up to its first yield. Then, each frame after Update: `null` and unknown
-// values wait one frame, WaitForSeconds waits scaled time, an AsyncOperation waits until isDone, a Coroutine until
-// it ends; a yielded IEnumerator (WaitWhile/WaitUntil included) runs nested in place. WaitForEndOfFrame resumes in
+// values wait one frame, WaitForSeconds waits on Time.time, an AsyncOperation waits until isDone, a Coroutine until
+// it ends; a yielded IEnumerator (WaitWhile included) runs nested in place. WaitForEndOfFrame resumes in
 // the frame's end pass. Coroutines stop when their object is deactivated or destroyed, not when only disabled.
 using System;
 using System.Collections;
@@ -20,26 +20,14 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public virtual void Reset() { }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
+    /// <summary>Runs nested in the coroutine, one step a frame, while the predicate holds.</summary>
+    public sealed class WaitWhile : IEnumerator
     {
         readonly Func<bool> predicate;
         public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
+        public object Current => null;
+        public bool MoveNext() => predicate();
+        public void Reset() { }
     }
 
     public sealed class Coroutine : YieldInstruction

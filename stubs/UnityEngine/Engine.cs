@@ -52,10 +52,14 @@ namespace UnityEngine
             try
             {
                 Time.BeginFrame();
-                foreach (Component c in components.ToArray())
+                Component[] all = components.ToArray();
+                foreach (Component c in all)
                 {
                     if (!c.started && Runs(c)) { c.started = true; Send(c, c.messages.Start); }
                 }
+                // Only this pass starts components, so the ones started by now are all the passes below can reach
+                // (components added later in the frame wait for the next frame's Start).
+                Component[] started = Array.FindAll(all, c => c.started);
                 Time.fixedAccumulator += Time.deltaTime;
                 while (Time.fixedAccumulator >= Time.fixedDeltaTime - 1e-6)
                 {
@@ -64,17 +68,17 @@ namespace UnityEngine
                     Time.inFixed = true;
                     try
                     {
-                        Pass(m => m.FixedUpdate);
+                        Pass(started, m => m.FixedUpdate);
                         Physics.Simulate(Time.fixedDeltaTime);
                     }
                     finally { Time.inFixed = false; }
                 }
-                Pass(m => m.Update);
+                Pass(started, m => m.Update);
                 Coroutines.Run(false);
                 try { if (Tick != null) Tick(); }
                 catch (Exception e) { Debug.LogException(e); }
-                Pass(m => m.LateUpdate);
-                Pass(m => m.OnGUI);
+                Pass(started, m => m.LateUpdate);
+                Pass(started, m => m.OnGUI);
                 GUI.EndPass();
                 Coroutines.Run(true);
                 FlushDestroy();
@@ -89,7 +93,7 @@ namespace UnityEngine
             finally { inFrame = false; }
         }
 
-        /// <summary>Destroys every object (scenes and DontDestroyOnLoad), forgets loaded scenes, resets Time and
+        /// <summary>Destroys every object (those of no scene too), forgets loaded scenes, resets Time and
         /// raises Resetting. Registered scene builders and Resources registrations stay.</summary>
         public static void Reset()
         {
@@ -153,12 +157,12 @@ namespace UnityEngine
             return !c.destroyed && c.awoken && c.onEnabled && IsLive(c.gameObject);
         }
 
-        static void Pass(Func<Messages, MethodInfo> pick)
+        static void Pass(Component[] started, Func<Messages, MethodInfo> pick)
         {
-            foreach (Component c in components.ToArray())
+            foreach (Component c in started)
             {
                 MethodInfo m = pick(c.messages);
-                if (m != null && c.started && Runs(c)) Send(c, m);
+                if (m != null && Runs(c)) Send(c, m);
             }
         }
 
@@ -235,7 +239,12 @@ namespace UnityEngine
             }
             else
             {
-                if (o is ScriptableObject) { Send(o, Messages.Of(o.GetType()).OnDisable); Send(o, Messages.Of(o.GetType()).OnDestroy); }
+                if (o is ScriptableObject)
+                {
+                    Messages m = Messages.Of(o.GetType());
+                    Send(o, m.OnDisable);
+                    Send(o, m.OnDestroy);
+                }
                 o.destroyed = true;
             }
         }
@@ -250,20 +259,15 @@ namespace UnityEngine
 
         /// <summary>Calls a message method; an exception is printed as the engine logs it and the frame goes on.
         /// A message returning IEnumerator (IEnumerator Start) runs as a coroutine.</summary>
-        internal static object Send(object target, MethodInfo m, params object[] args)
+        internal static void Send(object target, MethodInfo m, params object[] args)
         {
-            if (m == null) return null;
+            if (m == null) return;
             try
             {
                 object r = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
                 if (r is IEnumerator e && target is MonoBehaviour mb) mb.StartCoroutine(e);
-                return r;
             }
-            catch (Exception ex)
-            {
-                Debug.LogException(ex);
-                return null;
-            }
+            catch (Exception ex) { Debug.LogException(ex); }
         }
     }
 
@@ -272,7 +276,7 @@ namespace UnityEngine
     {
         public MethodInfo Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnGUI, OnDisable, OnDestroy;
         static readonly Dictionary<Type, Messages> cache = new Dictionary<Type, Messages>();
-        static readonly Dictionary<(Type, string), MethodInfo[]> named = new Dictionary<(Type, string), MethodInfo[]>();
+        static readonly Dictionary<(Type, string), (MethodInfo, Type)[]> named = new Dictionary<(Type, string), (MethodInfo, Type)[]>();
 
         internal static Messages Of(Type t)
         {
@@ -297,16 +301,19 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Methods named name with no or one parameter, most derived first (for SendMessage).</summary>
-        internal static MethodInfo[] Named(Type t, string name)
+        /// <summary>Methods named name with no parameter (type null) or one (its type), most derived first (for
+        /// SendMessage).</summary>
+        internal static (MethodInfo method, Type parameter)[] Named(Type t, string name)
         {
-            if (named.TryGetValue((t, name), out MethodInfo[] found)) return found;
-            List<MethodInfo> list = new List<MethodInfo>();
+            if (named.TryGetValue((t, name), out (MethodInfo, Type)[] found)) return found;
+            List<(MethodInfo, Type)> list = new List<(MethodInfo, Type)>();
             for (Type k = t; k != null && k != typeof(object); k = k.BaseType)
             {
                 foreach (MethodInfo m in k.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition) list.Add(m);
+                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
+                    ParameterInfo[] ps = m.GetParameters();
+                    if (ps.Length <= 1) list.Add((m, ps.Length == 0 ? null : ps[0].ParameterType));
                 }
             }
             found = list.ToArray();

@@ -1,9 +1,9 @@
-// Stand-in for the Unity engine (UnityEngine.GUI, GUILayout, GUISkin, GUIStyle, GUILayoutOption): immediate-mode
+// Stand-in for the Unity engine (UnityEngine.GUI, GUILayout, GUISkin, GUIStyle): immediate-mode
 // buttons drawn in OnGUI. Nothing is drawn; the player presses a button by its label:
 //   GUI.Press(label)  queues a press; in the next OnGUI pass the first GUI.Button / GUILayout.Button drawn with that
-//                     label returns true, once. A press no button took stays queued for the next pass.
-//   GUI.EndPass()     the engine calls it after each OnGUI pass: drops the press taken in that pass and keeps the
-//                     pass's button labels in GUI.LastPassButtons (for the player's `show`).
+//                     label returns true and takes the press. A press no button took stays queued for the next pass.
+//   GUI.EndPass()     the engine calls it after each OnGUI pass: keeps the pass's button labels in
+//                     GUI.LastPassButtons (for the player's `show`).
 // Engine.Reset drops queued presses.
 using System.Collections.Generic;
 
@@ -14,14 +14,13 @@ namespace UnityEngine
         private static readonly List<string> pressed = new List<string>();
         private static List<string> drawn = new List<string>();
         private static List<string> lastDrawn = new List<string>();
-        private static GUISkin m_skin = new GUISkin();
 
         static GUI()
         {
-            Engine.Resetting += () => { pressed.Clear(); drawn.Clear(); lastDrawn.Clear(); m_skin = new GUISkin(); };
+            Engine.Resetting += () => { pressed.Clear(); drawn.Clear(); lastDrawn.Clear(); skin = new GUISkin(); };
         }
 
-        public static GUISkin skin { get { return m_skin; } set { m_skin = value ?? new GUISkin(); } }
+        public static GUISkin skin { get; private set; } = new GUISkin();
 
         public static bool Button(Rect position, string text) => Pressed(text);
 
@@ -50,15 +49,12 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) => GUI.Pressed(text);
-        public static bool Button(string text, params GUILayoutOption[] options) => GUI.Pressed(text);
+        public static bool Button(string text, GUIStyle style) => GUI.Pressed(text);
     }
-
-    public sealed class GUILayoutOption { }
 
     public class GUISkin
     {
-        public GUIStyle button { get; set; } = new GUIStyle();
+        public GUIStyle button { get; } = new GUIStyle();
     }
 
     public class GUIStyle

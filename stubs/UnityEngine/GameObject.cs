@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool isAsset, pending, destroying;
         internal SceneData sceneData;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         /// <summary>typeof(RectTransform) among the types gives a RectTransform as the transform.</summary>
@@ -131,8 +130,6 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
         /// <summary>Calls methodName (with value, or with no parameter) on every component of an active object.</summary>
         public void SendMessage(string methodName, object value)
         {
@@ -140,11 +137,10 @@ namespace UnityEngine
             foreach (Component c in components.ToArray())
             {
                 if (c.destroyed) continue;
-                foreach (MethodInfo m in Messages.Named(c.GetType(), methodName))
+                foreach ((MethodInfo m, Type p) in Messages.Named(c.GetType(), methodName))
                 {
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0) { Engine.Send(c, m); break; }
-                    if (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))
+                    if (p == null) { Engine.Send(c, m); break; }
+                    if (value == null ? !p.IsValueType : p.IsInstanceOfType(value))
                     {
                         Engine.Send(c, m, value);
                         break;

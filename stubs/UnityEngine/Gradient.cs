@@ -30,55 +30,45 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys
         {
             get { return (GradientColorKey[])m_color.Clone(); }
-            set
-            {
-                m_color = value == null ? new GradientColorKey[0] : (GradientColorKey[])value.Clone();
-                Array.Sort(m_color, (a, b) => a.time.CompareTo(b.time));
-            }
+            set { m_color = SortedByTime(value, k => k.time); }
         }
 
         public GradientAlphaKey[] alphaKeys
         {
             get { return (GradientAlphaKey[])m_alpha.Clone(); }
-            set
-            {
-                m_alpha = value == null ? new GradientAlphaKey[0] : (GradientAlphaKey[])value.Clone();
-                Array.Sort(m_alpha, (a, b) => a.time.CompareTo(b.time));
-            }
+            set { m_alpha = SortedByTime(value, k => k.time); }
         }
 
         public Color Evaluate(float time)
         {
             Color c = Color.white;
-            int n = m_color.Length;
-            if (n > 0)
-            {
-                if (time <= m_color[0].time) c = m_color[0].color;
-                else if (time >= m_color[n - 1].time) c = m_color[n - 1].color;
-                else
-                {
-                    int i = 0;
-                    while (time > m_color[i + 1].time) i++;
-                    float dt = m_color[i + 1].time - m_color[i].time;
-                    c = Color.Lerp(m_color[i].color, m_color[i + 1].color, dt > 0f ? (time - m_color[i].time) / dt : 1f);
-                }
-            }
-            float a = 1f;
-            n = m_alpha.Length;
-            if (n > 0)
-            {
-                if (time <= m_alpha[0].time) a = m_alpha[0].alpha;
-                else if (time >= m_alpha[n - 1].time) a = m_alpha[n - 1].alpha;
-                else
-                {
-                    int i = 0;
-                    while (time > m_alpha[i + 1].time) i++;
-                    float dt = m_alpha[i + 1].time - m_alpha[i].time;
-                    a = Mathf.Lerp(m_alpha[i].alpha, m_alpha[i + 1].alpha, dt > 0f ? (time - m_alpha[i].time) / dt : 1f);
-                }
-            }
-            c.a = a;
+            int i, j; float f;
+            if (Find(m_color, k => k.time, time, out i, out j, out f)) c = Color.Lerp(m_color[i].color, m_color[j].color, f);
+            c.a = Find(m_alpha, k => k.time, time, out i, out j, out f) ? Mathf.Lerp(m_alpha[i].alpha, m_alpha[j].alpha, f) : 1f;
             return c;
+        }
+
+        private static T[] SortedByTime<T>(T[] keys, Func<T, float> timeOf)
+        {
+            T[] sorted = keys == null ? new T[0] : (T[])keys.Clone();
+            Array.Sort(sorted, (a, b) => timeOf(a).CompareTo(timeOf(b)));
+            return sorted;
+        }
+
+        // The keys i and j either side of time and the fraction f from i to j; before the first key (after the
+        // last) i = j = that key. False when there are no keys.
+        private static bool Find<T>(T[] keys, Func<T, float> timeOf, float time, out int i, out int j, out float f)
+        {
+            i = j = 0; f = 0f;
+            int n = keys.Length;
+            if (n == 0) return false;
+            if (time <= timeOf(keys[0])) return true;
+            if (time >= timeOf(keys[n - 1])) { i = j = n - 1; return true; }
+            while (time > timeOf(keys[i + 1])) i++;
+            j = i + 1;
+            float dt = timeOf(keys[j]) - timeOf(keys[i]);
+            f = dt > 0f ? (time - timeOf(keys[i])) / dt : 1f;
+            return true;
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode): one finger (id 0) that also
+// Stand-in for the Unity engine (UnityEngine.Input, Touch, TouchPhase, KeyCode): one finger (touch 0) that also
 // drives the mouse (button 0), and key presses, fed by the player and tests:
 //   Input.Touch(pos)   finger down at pos (Began)          Input.Drag(pos)  finger moves to pos (Moved)
 //   Input.Release()    finger up (Ended)                   Input.PressKey(KeyCode.Escape)  GetKeyDown for one frame
@@ -11,13 +11,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
 
     public enum KeyCode { None = 0, Escape = 27 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
@@ -29,8 +28,7 @@ namespace UnityEngine
         private struct Event { public Kind kind; public Vector2 pos; public KeyCode key; }
 
         private static bool down;            // a finger is on the screen (or Ended this frame)
-        private static Touch touch;
-        private static Vector2 lastPos;
+        private static Touch touch;          // kept after the finger is up: the mouse stays where it was
         private static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
         private static readonly Queue<Event> waiting = new Queue<Event>();
         private static bool shownThisFrame;  // an event was applied since the last EndFrame
@@ -39,7 +37,7 @@ namespace UnityEngine
         {
             Engine.Resetting += () =>
             {
-                down = false; touch = default(Touch); lastPos = Vector2.zero;
+                down = false; touch = default(Touch);
                 keysDown.Clear(); waiting.Clear(); shownThisFrame = false;
             };
         }
@@ -57,7 +55,7 @@ namespace UnityEngine
             keysDown.Clear();
             if (down)
             {
-                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) down = false;
+                if (touch.phase == TouchPhase.Ended) down = false;
                 else { touch.phase = TouchPhase.Stationary; touch.deltaPosition = Vector2.zero; }
             }
             shownThisFrame = false;
@@ -80,8 +78,7 @@ namespace UnityEngine
                     break;
                 case Kind.Touch:
                     down = true;
-                    touch = new Touch { fingerId = 0, position = e.pos, deltaPosition = Vector2.zero, phase = TouchPhase.Began };
-                    lastPos = e.pos;
+                    touch = new Touch { position = e.pos, deltaPosition = Vector2.zero, phase = TouchPhase.Began };
                     break;
                 case Kind.Drag:
                     if (!down || touch.phase == TouchPhase.Ended) { Apply(new Event { kind = Kind.Touch, pos = e.pos }); break; }
@@ -89,7 +86,6 @@ namespace UnityEngine
                     touch.deltaPosition = d;
                     touch.position = e.pos;
                     touch.phase = d == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-                    lastPos = e.pos;
                     break;
                 case Kind.Release:
                     if (!down || touch.phase == TouchPhase.Ended) break;
@@ -110,10 +106,10 @@ namespace UnityEngine
         }
 
         /// The finger's last position (pixels, z = 0).
-        public static Vector3 mousePosition => new Vector3(lastPos.x, lastPos.y, 0f);
+        public static Vector3 mousePosition => new Vector3(touch.position.x, touch.position.y, 0f);
 
         public static bool GetMouseButton(int button) =>
-            button == 0 && down && touch.phase != TouchPhase.Ended && touch.phase != TouchPhase.Canceled;
+            button == 0 && down && touch.phase != TouchPhase.Ended;
         public static bool GetMouseButtonDown(int button) => button == 0 && down && touch.phase == TouchPhase.Began;
         public static bool GetMouseButtonUp(int button) => button == 0 && down && touch.phase == TouchPhase.Ended;
 

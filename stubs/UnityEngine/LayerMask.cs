@@ -3,7 +3,7 @@
 // the player names its own layers with LayerMask.SetLayerName(layer, name) (project settings: kept across Engine.Reset).
 namespace UnityEngine
 {
-    public struct LayerMask
+    public static class LayerMask
     {
         private static readonly string[] names = NewNames();
 
@@ -14,16 +14,8 @@ namespace UnityEngine
             return n;
         }
 
-        private int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
-
         /// Stand-in hook: names a layer (0..31), as the project's tag and layer settings would.
         public static void SetLayerName(int layer, string name) { names[layer] = name; }
-
 
         public static int NameToLayer(string layerName)
         {

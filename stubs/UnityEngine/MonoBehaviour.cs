@@ -24,7 +24,5 @@ namespace UnityEngine
         {
             if (routine != null) routine.done = true;
         }
-
-        public void StopAllCoroutines() { Coroutines.StopAll(this); }
     }
 }

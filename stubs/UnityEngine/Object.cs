@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine (UnityEngine.Object): name, instance id, Instantiate (copies the whole GameObject
 // tree with its components' serialized fields; references inside the copied tree point at the copies), Destroy at
-// the end of the frame, DestroyImmediate, DontDestroyOnLoad, FindObjectOfType(s). A destroyed object compares
+// the end of the frame, DestroyImmediate, FindObjectOfType(s). A destroyed object compares
 // equal to null and is false as a bool, as in the engine.
 using System;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -93,14 +92,6 @@ namespace UnityEngine
 
         public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 
-        /// <summary>Moves the object's root into the DontDestroyOnLoad scene, which no unload destroys.</summary>
-        public static void DontDestroyOnLoad(Object target)
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (IsGone(go) || go.isAsset) return;
-            go.transform.root.gameObject.SetScene(SceneManager.dontDestroyScene);
-        }
-
         // ---- Find ----
 
         public static Object FindObjectOfType(Type type)
@@ -127,7 +118,7 @@ namespace UnityEngine
         /// <summary>Live, active components only (disabled Behaviours on active objects count, as in the engine).</summary>
         static bool Found(Component c)
         {
-            return !c.destroyed && !c.gameObject.destroyed && c.gameObject.activeInHierarchy;
+            return !c.destroyed && c.gameObject.activeInHierarchy;   // destroying an object marks its components too
         }
     }
 }

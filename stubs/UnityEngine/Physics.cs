@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine.Physics): a plain physics step and casts.
+// Stand-in for the Unity engine (UnityEngine.Physics): a plain physics step and a sphere cast.
 // Physics.Simulate(dt) (the engine calls it after each FixedUpdate step):
 //  - moves every non-kinematic Rigidbody by its velocity (and turns it by its angularVelocity), in sub-steps short
 //    enough that a fast sphere does not pass through a thin box;
@@ -10,6 +10,7 @@
 //  - then sends OnCollisionEnter/Stay/Exit(Collision) (non-trigger pairs with at least one non-kinematic body) or
 //    OnTriggerEnter/Exit(Collider) (either side a trigger) to both sides' objects with GameObject.SendMessage.
 //    A pair that ends because a collider was turned off, deactivated or destroyed ends without a message.
+// Physics.SphereCast sweeps a sphere against the enabled colliders on the layers of a mask.
 // Engine.Reset clears the contacts and the IgnoreLayerCollision pairs.
 using System;
 using System.Collections.Generic;
@@ -46,7 +47,7 @@ namespace UnityEngine
 
         internal struct Shape
         {
-            public bool valid, box;
+            public bool box;
             public Vector3 center;
             public Quaternion rot;
             public Vector3 half;     // box half extents
@@ -56,7 +57,7 @@ namespace UnityEngine
             public static Shape Sphere(Vector3 c, float r)
             {
                 Vector3 e = new Vector3(r, r, r);
-                return new Shape { valid = true, center = c, radius = r, rot = Quaternion.identity, min = c - e, max = c + e };
+                return new Shape { center = c, radius = r, rot = Quaternion.identity, min = c - e, max = c + e };
             }
 
             public static Shape Box(Vector3 c, Quaternion rot, Vector3 half)
@@ -66,7 +67,7 @@ namespace UnityEngine
                     Math.Abs(ax.x) * half.x + Math.Abs(ay.x) * half.y + Math.Abs(az.x) * half.z,
                     Math.Abs(ax.y) * half.x + Math.Abs(ay.y) * half.y + Math.Abs(az.y) * half.z,
                     Math.Abs(ax.z) * half.x + Math.Abs(ay.z) * half.y + Math.Abs(az.z) * half.z);
-                return new Shape { valid = true, box = true, center = c, rot = rot, half = half, min = c - e, max = c + e };
+                return new Shape { box = true, center = c, rot = rot, half = half, min = c - e, max = c + e };
             }
 
             public void Move(Vector3 d) { center += d; min += d; max += d; }
@@ -219,15 +220,15 @@ namespace UnityEngine
 
         public static void Simulate(float dt)
         {
-            Rigidbody[] bodies = Object.FindObjectsOfType<Rigidbody>();
-            Collider[] all = Object.FindObjectsOfType<Collider>();
-
-            // colliders with a body first, then the static ones
-            List<Item> items = new List<Item>(all.Length);
+            // one look over the live components: the bodies, and the enabled colliders (those with a body first,
+            // then the static ones)
+            List<Rigidbody> bodies = new List<Rigidbody>();
+            List<Item> items = new List<Item>();
             List<Item> statics = new List<Item>();
-            foreach (Collider col in all)
+            foreach (Component c in Object.FindObjectsOfType<Component>())
             {
-                if (col == null || !col.enabled) continue;
+                if (c is Rigidbody body) { bodies.Add(body); continue; }
+                if (!(c is Collider col) || !col.enabled) continue;
                 Rigidbody rb = col.attachedRigidbody;
                 Item it = new Item { col = col, rb = rb, dynamic = rb != null && !rb.isKinematic, layer = col.gameObject.layer & 31 };
                 it.shape = col.GetShape();
@@ -255,7 +256,7 @@ namespace UnityEngine
             {
                 foreach (Rigidbody rb in bodies)
                 {
-                    if (rb == null || rb.isKinematic) continue;
+                    if (rb.isKinematic) continue;
                     Transform t = rb.transform;
                     if (rb.velocity != Vector3.zero) t.position = t.position + rb.velocity * h;
                     Vector3 w = rb.angularVelocity;
@@ -268,11 +269,9 @@ namespace UnityEngine
                 for (int i = 0; i < withBody; i++)
                 {
                     Item a = items[i];
-                    if (!a.shape.valid) continue;
                     for (int j = i + 1; j < items.Count; j++)
                     {
                         Item b = items[j];
-                        if (!b.shape.valid) continue;
                         if (a.rb != null && ReferenceEquals(a.rb, b.rb)) continue;
                         if (ignore[a.layer, b.layer]) continue;
                         if (!Overlap(a.shape, b.shape)) continue;
@@ -310,8 +309,7 @@ namespace UnityEngine
                 if (touching.ContainsKey(p)) continue;
                 if (!Usable(p.a) || !Usable(p.b)) continue;   // ended by disabling or destroying: no message
                 if (kv.Value) SendTrigger(p, "OnTriggerExit");
-                else if (HasDynamic(p)) SendCollision(p, new Contact { point = (p.a.transform.position + p.b.transform.position) * 0.5f,
-                    normal = (p.a.transform.position - p.b.transform.position).normalized }, "OnCollisionExit");
+                else if (HasDynamic(p)) SendCollision(p, new Contact { point = (p.a.transform.position + p.b.transform.position) * 0.5f }, "OnCollisionExit");
             }
         }
 
@@ -363,8 +361,8 @@ namespace UnityEngine
 
         private static void SendCollision(Pair p, Contact c, string message)
         {
-            Collision toA = new Collision(p.b, new[] { new ContactPoint(c.point, c.normal, p.a, p.b) });
-            Collision toB = new Collision(p.a, new[] { new ContactPoint(c.point - c.normal * Math.Max(0f, c.separation), -c.normal, p.b, p.a) });
+            Collision toA = new Collision(p.b, c.point);
+            Collision toB = new Collision(p.a, c.point - c.normal * Math.Max(0f, c.separation));
             foreach (GameObject g in Receivers(p.a)) g.SendMessage(message, toA);
             foreach (GameObject g in Receivers(p.b)) g.SendMessage(message, toB);
         }
@@ -382,26 +380,19 @@ namespace UnityEngine
 
         // ---------------- casts ----------------
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(ray, 0f, out hitInfo, maxDistance, layerMask);
-
         /// Sweeps a sphere along the ray; colliders the sphere already overlaps at the start are not hit (as in the engine).
-        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers) =>
-            Cast(ray, radius, out hitInfo, maxDistance, layerMask);
-
-        private static bool Cast(Ray ray, float r, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        public static bool SphereCast(Ray ray, float radius, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
             hitInfo = default(RaycastHit);
             bool any = false;
             float best = maxDistance;
             foreach (Collider col in Object.FindObjectsOfType<Collider>())
             {
-                if (col == null || !col.enabled) continue;
+                if (!col.enabled) continue;
                 if ((layerMask & (1 << col.gameObject.layer)) == 0) continue;
                 Shape s = col.GetShape();
-                if (!s.valid) continue;
                 float t; Vector3 point, normal;
-                if (!CastShape(s, ray.origin, ray.direction, r, best, out t, out point, out normal)) continue;
+                if (!CastShape(s, ray.origin, ray.direction, radius, best, out t, out point, out normal)) continue;
                 if (any && t >= best) continue;
                 any = true;
                 best = t;

@@ -20,12 +20,6 @@ namespace UnityEngine
         public float xMax { get { return m_x + m_w; } set { m_w = value - m_x; } }
         public float yMax { get { return m_y + m_h; } set { m_h = value - m_y; } }
 
-        public Vector2 position { get { return new Vector2(m_x, m_y); } set { m_x = value.x; m_y = value.y; } }
-        public Vector2 size { get { return new Vector2(m_w, m_h); } set { m_w = value.x; m_h = value.y; } }
-        public Vector2 center => new Vector2(m_x + m_w / 2f, m_y + m_h / 2f);
-
-        public bool Contains(Vector2 point) => Contains((Vector3)point, false);
-        public bool Contains(Vector3 point) => Contains(point, false);
         /// allowInverse: a rectangle with negative width or height still counts its area.
         public bool Contains(Vector3 point, bool allowInverse)
         {
@@ -38,8 +32,6 @@ namespace UnityEngine
             return point.x >= x0 && point.x < x1 && point.y >= y0 && point.y < y1;
         }
 
-        public static bool operator ==(Rect a, Rect b) => a.Equals(b);
-        public static bool operator !=(Rect a, Rect b) => !a.Equals(b);
         public bool Equals(Rect o) => m_x.Equals(o.m_x) && m_y.Equals(o.m_y) && m_w.Equals(o.m_w) && m_h.Equals(o.m_h);
         public override bool Equals(object o) => o is Rect r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(m_x, m_y, m_w, m_h);

@@ -3,7 +3,7 @@
 // Nothing is drawn: these hold the values the game sets. Renderer.material/materials give the renderer its own
 // copies of the shared materials on first use, as the engine does. Texture2D.ReadPixels reads a blank (black)
 // screen; EncodeToPNG writes a real PNG of the texture's pixels. A ParticleSystem is alive for main.duration
-// seconds after Play (until Stop if main.loop) and plays when enabled if main.playOnAwake.
+// seconds after Play (until it is disabled if main.loop) and plays when enabled if main.playOnAwake.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -82,19 +82,9 @@ namespace UnityEngine
             set { var p = new Vector3[Math.Max(0, value)]; Array.Copy(points, p, Math.Min(points.Length, p.Length)); points = p; }
         }
 
-        public void SetPosition(int index, Vector3 position)
-        {
-            var p = (Vector3[])points.Clone();
-            p[index] = position;
-            points = p;
-        }
+        public void SetPosition(int index, Vector3 position) { points[index] = position; }
 
-        public void SetPositions(Vector3[] positions)
-        {
-            var p = (Vector3[])points.Clone();
-            Array.Copy(positions, p, Math.Min(positions.Length, p.Length));
-            points = p;
-        }
+        public void SetPositions(Vector3[] positions) { Array.Copy(positions, points, Math.Min(positions.Length, points.Length)); }
     }
 
     public sealed class Mesh : Object
@@ -130,7 +120,7 @@ namespace UnityEngine
     public sealed class Texture2D : Texture
     {
         private readonly int channels;
-        private byte[] pixels;
+        private readonly byte[] pixels;
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
 
@@ -145,17 +135,14 @@ namespace UnityEngine
         /// <summary>Copies the screen rect to (destX, destY); the screen here is blank (opaque black).</summary>
         public void ReadPixels(Rect source, int destX, int destY)
         {
-            var p = (byte[])pixels.Clone();
             int w = (int)source.width, h = (int)source.height;
-            for (int y = destY; y < destY + h && y < height; y++)
-                for (int x = destX; x < destX + w && x < width; x++)
+            for (int y = Math.Max(destY, 0); y < destY + h && y < height; y++)
+                for (int x = Math.Max(destX, 0); x < destX + w && x < width; x++)
                 {
-                    if (x < 0 || y < 0) continue;
                     int i = (y * width + x) * channels;
-                    p[i] = p[i + 1] = p[i + 2] = 0;
-                    if (channels == 4) p[i + 3] = 255;
+                    pixels[i] = pixels[i + 1] = pixels[i + 2] = 0;
+                    if (channels == 4) pixels[i + 3] = 255;
                 }
-            pixels = p;
         }
 
         public void Apply() { }
@@ -260,7 +247,6 @@ namespace UnityEngine
         public bool isPlaying { get { return playing; } }
 
         public void Play() { playing = true; time = 0f; }
-        public void Stop() { playing = false; }
         public bool IsAlive() { return playing; }
 
         private void OnEnable() { if (playOnAwake) Play(); }

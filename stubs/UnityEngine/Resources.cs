@@ -38,7 +38,8 @@ namespace UnityEngine
             if (registered.TryGetValue(path, out Object r) && type.IsInstanceOfType(r)) return r;
             if (loaded.TryGetValue(path, out Object l) && type.IsInstanceOfType(l)) return l;
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            Object asset = null;
+            string name = Path.GetFileName(path);
+            Object asset;
             if (type.IsAssignableFrom(typeof(TextAsset)) && File.Exists(file + ".txt"))
             {
                 asset = new TextAsset(File.ReadAllText(file + ".txt"));
@@ -48,15 +49,12 @@ namespace UnityEngine
                 using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file + ".json"), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }))
                 {
                     JsonElement root = doc.RootElement;
-                    asset = ScriptableObject.Create(type, so => { so.name = Path.GetFileName(path); Serialized.Populate(so, root); });
+                    // named before Awake sees it, and again after, in case the JSON set a name of its own
+                    asset = ScriptableObject.Create(type, so => { so.name = name; Serialized.Populate(so, root); });
                 }
             }
-            else if (type == typeof(TextAsset) && File.Exists(file + ".json"))
-            {
-                asset = new TextAsset(File.ReadAllText(file + ".json"));
-            }
-            if (asset == null) return null;
-            asset.name = Path.GetFileName(path);
+            else return null;
+            asset.name = name;
             loaded[path] = asset;
             return asset;
         }

@@ -32,7 +32,6 @@ namespace UnityEngine.SceneManagement
         static readonly List<SceneData> scenes = new List<SceneData>();
         static readonly Stack<SceneData> building = new Stack<SceneData>();
         static SceneData active;
-        internal static readonly SceneData dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", loaded = true };
 
         internal static SceneData Current => building.Count > 0 ? building.Peek() : active;
 

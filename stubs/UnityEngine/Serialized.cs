@@ -96,21 +96,16 @@ namespace UnityEngine
                 map[c] = copy;
                 pairs.Add((c, copy));
             }
-            foreach (Transform child in source.transform.children.ToArray()) CopyObject(child.gameObject, g.transform, map, pairs);
+            foreach (Transform child in source.transform.children) CopyObject(child.gameObject, g.transform, map, pairs);
             return g;
         }
 
         /// <summary>A copy of an asset that is not a GameObject (Material, ScriptableObject ...).</summary>
         internal static Object CopyAsset(Object source)
         {
+            if (source is ScriptableObject) return ScriptableObject.Create(source.GetType(), so => CopyFields(source, so, null, 0));
             Object copy = (Object)New(source.GetType());
             CopyFields(source, copy, null, 0);
-            if (copy is ScriptableObject)
-            {
-                Messages m = Messages.Of(copy.GetType());
-                Engine.Send(copy, m.Awake);
-                Engine.Send(copy, m.OnEnable);
-            }
             return copy;
         }
 

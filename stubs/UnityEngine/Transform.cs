@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine.Transform, UnityEngine.RectTransform): the hierarchy and local
 // position/rotation/scale; world values are composed through the parent chain (scale, then rotation, then
-// position at each level). RectTransform's anchoredPosition is its local x/y (anchors and pivot at the parent's
-// centre), and rect comes from sizeDelta and pivot.
+// position at each level). RectTransform's anchoredPosition is its local x/y (anchors at the parent's centre), and
+// rect is sizeDelta around the pivot, which is at the centre.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -48,8 +48,6 @@ namespace UnityEngine
         public Vector3 lossyScale => parentTransform is null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -73,8 +71,6 @@ namespace UnityEngine
             get => parentTransform;
             set => SetParent(value, true);
         }
-
-        public Transform root => parentTransform is null ? this : parentTransform.root;
 
         public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -106,27 +102,6 @@ namespace UnityEngine
             Engine.RefreshTree(gameObject);
         }
 
-        /// <summary>A child by name, or a path "A/B" below this transform; inactive ones too.</summary>
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                if (part == "..") next = t.parentTransform;
-                else
-                {
-                    foreach (Transform c in t.children)
-                    {
-                        if (c.name == part) { next = c; break; }
-                    }
-                }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
-
         internal void CopyLocal(Transform from)
         {
             localPos = from.localPos;
@@ -144,8 +119,7 @@ namespace UnityEngine
         }
 
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        public Rect rect => new Rect(-0.5f * sizeDelta.x, -0.5f * sizeDelta.y, sizeDelta.x, sizeDelta.y);
     }
 }

@@ -21,8 +21,7 @@ namespace UnityEngine.UI
             set { m_Material = value; }
         }
 
-
-        public RectTransform rectTransform { get { return (transform as RectTransform) ?? GetComponent<RectTransform>(); } }
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -35,10 +34,7 @@ namespace UnityEngine.UI
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Math.Clamp(value, 0f, 1f); } }
     }
 
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
-    }
+    public class RawImage : MaskableGraphic { }
 
     public class Text : MaskableGraphic
     {
