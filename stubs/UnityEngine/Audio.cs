@@ -47,7 +47,7 @@ namespace UnityEngine
         private void Update()
         {
             if (!playing || clip == null) return;
-            position += Time.unscaledDeltaTime * Math.Abs(pitch);   // audio does not follow timeScale
+            position += Time.deltaTime * Math.Abs(pitch);
             if (position >= clip.length)
             {
                 if (loop) position = clip.length > 0f ? position % clip.length : 0f;

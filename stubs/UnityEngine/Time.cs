@@ -10,7 +10,6 @@ namespace UnityEngine
 
         public static float time => (float)(inFixed ? fixedNow : now);
         public static float deltaTime => inFixed ? fixedDeltaTime : FrameLength;
-        public static float unscaledDeltaTime => FrameLength;
         public static float fixedDeltaTime => 0.02f;
         public static int frameCount { get; private set; }
 
