@@ -89,6 +89,7 @@ public class Host
             {
                 case "wait": Wait(Number(rest)); break;
                 case "click": Click(Unquote(rest)); break;
+                case "slide": Slide(rest); break;
                 case "gui": GUI.Press(Unquote(rest)); Frames(1); break;
                 case "touch": Input.Touch(Point(rest)); Frames(1); break;
                 case "drag": Input.Drag(Point(rest)); Frames(1); break;
@@ -99,7 +100,7 @@ public class Host
                 case "show": Show(); break;
                 case "quit": quitTyped = true; break;
                 default:
-                    Engine.Print("unknown command: " + verb + " (commands: wait, click, gui, touch, drag, release, key back, show, quit)");
+                    Engine.Print("unknown command: " + verb + " (commands: wait, click, slide, gui, touch, drag, release, key back, show, quit)");
                     break;
             }
         }
@@ -144,6 +145,23 @@ public class Host
         Frames(1);
     }
 
+    /// <summary>Sets the value of the active, interactable Slider named NAME: "NAME VALUE".</summary>
+    void Slide(string args)
+    {
+        int space = args.LastIndexOf(' ');
+        if (space < 0) throw new FormatException();
+        string name = Unquote(args.Substring(0, space).Trim());
+        float value = Number(args.Substring(space + 1));
+        Slider slider = UnityEngine.Object.FindObjectsOfType<Slider>().FirstOrDefault(s => Matches(s.gameObject, name) && Clickable(s));
+        if (slider == null)
+        {
+            Engine.Print("nothing to slide named " + name);
+            return;
+        }
+        slider.value = value;
+        Frames(1);
+    }
+
     static bool Matches(GameObject go, string name)
     {
         if (!name.Contains("/")) return go.name == name;
@@ -153,7 +171,14 @@ public class Host
 
     static bool Clickable(Selectable s)
     {
-        return s.gameObject.activeInHierarchy && s.enabled && s.interactable && !Hidden(s.transform, true);
+        return s.gameObject.activeInHierarchy && s.enabled && s.interactable && !Hidden(s.transform, true) && !Covered(s);
+    }
+
+    /// <summary>True when an active Image is laid on the selectable as a child (a cover drawn over it takes the press).</summary>
+    static bool Covered(Selectable s)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Image>()
+            .Any(i => i.transform.parent == s.transform && i.enabled && i.gameObject.activeInHierarchy);
     }
 
     /// <summary>True when a parent Canvas is disabled (or, for clicks, a CanvasGroup blocks raycasts).</summary>
@@ -191,7 +216,7 @@ public class Host
 
     // ---- show: what the screen holds -------------------------------------------------------
 
-    /// <summary>Prints the loaded scenes, the active texts, buttons and toggles.</summary>
+    /// <summary>Prints the loaded scenes, the active texts, images with a sprite, buttons, toggles and sliders.</summary>
     void Show()
     {
         var scenes = new List<string>();
@@ -200,18 +225,26 @@ public class Host
 
         var texts = UnityEngine.Object.FindObjectsOfType<Text>()
             .Where(t => t.enabled && t.gameObject.activeInHierarchy && !Hidden(t.transform, false)).ToList();
+        var images = UnityEngine.Object.FindObjectsOfType<Image>()
+            .Where(i => i.sprite != null && i.enabled && i.gameObject.activeInHierarchy && !Hidden(i.transform, false)).ToList();
         var buttons = UnityEngine.Object.FindObjectsOfType<Button>()
             .Where(b => b.gameObject.activeInHierarchy && !Hidden(b.transform, false)).ToList();
         var toggles = UnityEngine.Object.FindObjectsOfType<Toggle>()
             .Where(t => t.gameObject.activeInHierarchy && !Hidden(t.transform, false)).ToList();
-        var shown = texts.Select(t => t.gameObject).Concat(buttons.Select(b => b.gameObject)).Concat(toggles.Select(t => t.gameObject)).ToList();
+        var sliders = UnityEngine.Object.FindObjectsOfType<Slider>()
+            .Where(s => s.gameObject.activeInHierarchy && !Hidden(s.transform, false)).ToList();
+        var shown = texts.Select(t => t.gameObject).Concat(images.Select(i => i.gameObject)).Concat(buttons.Select(b => b.gameObject))
+            .Concat(toggles.Select(t => t.gameObject)).Concat(sliders.Select(s => s.gameObject)).ToList();
         Func<GameObject, string> label = go => ShortPath(go, shown);
 
         foreach (var t in texts) Engine.Print("text " + label(t.gameObject) + ": " + t.text.Replace("\n", "\\n"));
+        foreach (var i in images) Engine.Print("image " + label(i.gameObject) + ": " + i.sprite.name);
         foreach (var b in buttons)
-            Engine.Print("button " + label(b.gameObject) + (!b.enabled ? " (disabled)" : !b.interactable ? " (not interactable)" : ""));
+            Engine.Print("button " + label(b.gameObject) + (!b.enabled ? " (disabled)" : !b.interactable ? " (not interactable)" : Covered(b) ? " (covered)" : ""));
         foreach (var t in toggles)
             Engine.Print("toggle " + label(t.gameObject) + ": " + (t.isOn ? "on" : "off") + (!t.enabled || !t.interactable ? " (not interactable)" : ""));
+        foreach (var s in sliders)
+            Engine.Print("slider " + label(s.gameObject) + ": " + s.value.ToString(CultureInfo.InvariantCulture) + (!s.enabled || !s.interactable ? " (not interactable)" : ""));
         foreach (var l in GUI.LastPassButtons) Engine.Print("gui " + l);
     }
 

@@ -31,7 +31,7 @@ namespace QuavoNor
 
 		/// <summary>
 		/// ストアの初期化（商品は広告削除のみ）
-		/// onSuccess / onFailure は要求の外でストアから届く購入のためのもの（このストアでは届かない）
+		/// onSuccess / onFailure は要求の外でストアから届く購入のためのもの
 		/// </summary>
 		public void Initialize(SuccessEvent onSuccess, FailureEvent onFailure)
 		{
@@ -42,7 +42,7 @@ namespace QuavoNor
 			{
 				this.isInitializing = false;
 				this.isInitialized = true;
-			});
+			}, onSuccess.Invoke, onFailure.Invoke);
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace QuavoNor
 			}
 
 			this.isWaitAnswer = true;
-			StandInStore.RestorePurchases((success) => { this.isWaitAnswer = false; onRestore(success); });
+			StandInStore.RestorePurchases(onSuccess.Invoke, (success) => { this.isWaitAnswer = false; onRestore(success); });
 			return BuyFailureReason.None;
 		}
 

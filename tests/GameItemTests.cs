@@ -1,4 +1,4 @@
-// The Game scene's further jobs, played through the player with seed 1 (issue 11): the boss, the
+// The Game scene's further jobs, played through the player with seed 1: the boss, the
 // gold zombie, the gimmick items (schedule, ball split, bomb, laser), the death roller bought in
 // the item shop, the continue offer (video, timeout, failed video; No: GameTests) and resuming an
 // interrupted game. Each test sets the GameParam values that bring its job within a short run
@@ -77,7 +77,7 @@ public class GameItemTests
         p.GmkEntyrLengthZ = 1;
     }
 
-    // ---- J6 boss ---------------------------------------------------------------------------
+    // ---- boss -----------------------------------------------------------------------------------
 
     [Fact]
     public void BossEntersWithTheCameraFlyInAndDuckedMusic_ItsDefeatShakesTheCamera()
@@ -114,7 +114,7 @@ public class GameItemTests
         }
     }
 
-    // ---- J7 gold zombie --------------------------------------------------------------------
+    // ---- gold zombie ----------------------------------------------------------------------------
 
     [Fact]
     public void GoldZombieAppearsOnItsTurnAndDropsItsCoin()
@@ -148,7 +148,7 @@ public class GameItemTests
         }
     }
 
-    // ---- J8 gimmick items --------------------------------------------------------------------
+    // ---- gimmick items --------------------------------------------------------------------------
 
     [Fact]
     public void ItemsAppearOnTheirSchedule_TheBallItemSplitsTheBallAndAddsOne()
@@ -230,7 +230,7 @@ public class GameItemTests
         }
     }
 
-    // ---- J9 laser: also issue 13 item 8 (the new laser ball is changed once) ----------------
+    // ---- laser (the new laser ball is changed once) ---------------------------------------------
 
     [Fact]
     public void LaserItemMakesTheNextVolleyOnePiercingLaserBall_ChangedOnce()
@@ -273,7 +273,7 @@ public class GameItemTests
         }
     }
 
-    // ---- J10 death roller --------------------------------------------------------------------
+    // ---- death roller ---------------------------------------------------------------------------
 
     [Fact]
     public void BombBoughtInTheShopRollsTheDeathRollerAndTheTurnEndsWithoutAShot()
@@ -281,8 +281,13 @@ public class GameItemTests
         using (var h = Play(scene: "Menu"))
         {
             h.Run("wait 2", "click Item4", "wait 0.5", "click StartButton");
-            Assert.True(WaitPhase(h, "PHASE_SHOT", 10f));
-            h.Run("wait 0.3");
+            // Outside the shot turn the cover laid on the roller button takes the press.
+            Shoot(h);
+            var refused = h.Run("wait 0.5", "show", "click RollerButton");
+            Assert.Contains("button RollerButton (covered)", refused);
+            Assert.Contains("nothing clickable named RollerButton", refused);
+            Assert.True(WaitPhase(h, "PHASE_SHOT", 30f));
+            Assert.DoesNotContain("sound: game_death_roller", h.Run("wait 0.3"));
             Assert.Contains("button RollerButton", h.Run("show"));
             EnemyBase[] onStage = All<EnemyBase>().Where(e => e.ActivePos == 0).ToArray();
             Assert.NotEmpty(onStage);
@@ -298,13 +303,13 @@ public class GameItemTests
                 "PHASE_BALL_CHANGE", "PHASE_SHOT" }, phases);
             Assert.Contains("sound: game_death_roller", h.Lines);
             Assert.Equal(onStage.Length, h.Lines.Count(l => l == "sound: game_death_zako"));
-            Assert.Equal(1, TotalTurn);
+            Assert.Equal(2, TotalTurn);
             h.Run("wait 0.3");
             Assert.Contains("button RollerButton (not interactable)", h.Run("show"));
         }
     }
 
-    // ---- J14 continue: also issue 13 item 9 (items' grid cells move back with them) ---------
+    // ---- continue (items' grid cells move back with them) ---------------------------------------
 
     /// <summary>Enemies near the dead line: the first enemy turn ends the game.</summary>
     static void QuickGameOver(GameParam p)
@@ -388,7 +393,7 @@ public class GameItemTests
         }
     }
 
-    // ---- J15 save and resume -----------------------------------------------------------------
+    // ---- save and resume ------------------------------------------------------------------------
 
     static string PlayField()
     {

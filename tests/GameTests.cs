@@ -1,6 +1,6 @@
-// The Game scene's play jobs (issue 10), played through the player with a fixed seed: the start
+// The Game scene's play jobs, played through the player with a fixed seed: the start
 // of a session, aiming and the volley, hits and kills (coins, combo, blood), the enemy turn and the
-// game over with its result; and the first commit's slips that show through them (issue 13: the
+// game over with its result; and the first commit's slips that show through them (the
 // quick entry's landing row, an effect's first play, the floor cleaner's skip count, the continue
 // buttons after the choice). GameParam values are set before a session so a job comes within a
 // short run (each Harness reads GameParam afresh).
@@ -207,7 +207,7 @@ public class GameTests
             Assert.Equal(peakCombo, Field<int>(UnityEngine.Object.FindObjectOfType<Game>(), "maxCombo"));
 
             // The enemy turn starts the floor clean-up: with clearSkip 1 it blends every other
-            // fixed step (skipCount goes -1, 0, -1 ...; the first commit stayed at 0: issue 13.3).
+            // fixed step (skipCount goes -1, 0, -1 ...; the first commit stayed at 0).
             var cleaner = UnityEngine.Object.FindObjectOfType<FloorCleaner>();
             var skips = new List<int>();
             Assert.True(until(() => Field<bool>(cleaner, "isCleaning"), 1));
@@ -220,7 +220,7 @@ public class GameTests
             // The dead went back to the pool after their animation; each death sound played (delayed).
             Assert.True(released);
             Assert.Equal(kills, h.Lines.Count(l => l == "sound: game_death_zako"));
-            // Hit and coin effects played from their first use (issue 13.2).
+            // Hit and coin effects played from their first use.
             Assert.Contains(effects, m => m.name.StartsWith("Eff_BallHit"));
             Assert.Contains(effects, m => m.name.StartsWith("Eff_NormalCoin"));
             Assert.Empty(notPlaying);
@@ -307,7 +307,7 @@ public class GameTests
             Assert.Equal(1, SavedOnDisk().HighScore);
             Assert.Equal(combo, SavedOnDisk().HighCombo);
 
-            // Declining the continue: both buttons go off at once (issue 13.4), the window
+            // Declining the continue: both buttons go off at once, the window
             // closes and the game goes back to the menu.
             var screen = h.Run("click ContinueNoButton", "show");
             Assert.Contains("button ContinueYesButton (disabled)", screen);
@@ -338,7 +338,7 @@ public class GameTests
             {
                 Assert.Equal(0, e.ActivePos);
                 Assert.True(e.GetComponent<BoxCollider>().enabled);
-                // On its own cell (the first commit landed it two rows ahead: issue 13.1).
+                // On its own cell (the first commit landed it two rows ahead).
                 Near(Cell(e), e.transform.position);
                 Assert.Equal((int)EnemyType.NormalZombie, grid[e.gridX, e.gridZ]);
             }

@@ -29,7 +29,8 @@ public class MenuTests
     {
         using (var h = new Harness("Logo", null, English))
         {
-            h.Run("wait 5", "click TapStartButton", "wait 4");
+            Assert.Contains("image TitleImage: TitleLogo_English", h.Run("wait 5", "show"));
+            h.Run("click TapStartButton", "wait 4");
             Assert.Contains("scene loaded: Menu", h.Lines);
             var screen = h.Run("show");
             Assert.Contains("text CoinText: 100", screen);

@@ -119,7 +119,7 @@ public class TestSceneTests
             Assert.Contains("text SliderText: x1.0", shown);
             Assert.Contains("text ToggleText: OFF", shown);
 
-            UnityEngine.Object.FindObjectOfType<Slider>().value = 20;
+            h.Run("slide ItemSlider 20");
             Assert.Equal(2.0f, GlobalData.GameSpeed, 3);
             h.Run("click ItemToggle");
             Assert.True(GlobalData.Pause);

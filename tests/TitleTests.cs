@@ -71,6 +71,7 @@ public class TitleTests
             Assert.DoesNotContain(screen, l => l.StartsWith("text Message"));
             Assert.Contains("button ShareButton", screen);
             Assert.Contains("button TapStartButton", screen);
+            Assert.Contains("image TitleImage: TitleLogo_Japanese", screen);
 
             Assert.Contains("quit", h.Run("key back", "wait 0.5", "click BtnYes", "wait 1"));
         }

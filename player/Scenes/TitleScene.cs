@@ -1,5 +1,6 @@
-// Scene builder for Title: the title art, the full-screen tap-start button with its animator
-// (int State, 1 = tapped) and the version text.
+// Scene builder for Title: the title art (a LocalizeImage with a blank sprite per language), the
+// full-screen tap-start button with its animator (int State, 1 = tapped) and the version text.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using QuavoNor;
@@ -9,7 +10,9 @@ public static class TitleScene
     public static void Build()
     {
         var canvas = Kit.Canvas("TitleCanvas");
-        Kit.Image("TitleImage", canvas.transform);
+        Kit.Add<LocalizeImage>(Kit.Image("TitleImage", canvas.transform).gameObject, ("dataList", new List<LocalizeImage.LanguageData> {
+            new LocalizeImage.LanguageData { Language = SystemLanguage.Japanese, ImageSouce = new Sprite { name = "TitleLogo_Japanese" } },
+            new LocalizeImage.LanguageData { Language = SystemLanguage.English, ImageSouce = new Sprite { name = "TitleLogo_English" } } }));
 
         var tapStart = Kit.Button("TapStartButton", canvas.transform);
         var tapAnim = Kit.Animator(tapStart.gameObject, TapStartController());

@@ -6,10 +6,10 @@
 // after the same wait (it stays loaded).
 //   BannerAd        Load, IsLoaded, Show, Hide; events Loaded, FailedToLoad(message). Show before the load has
 //                   completed shows the banner when it does. Prints `ad: banner shown` / `ad: banner hidden`.
-//   InterstitialAd  Load, IsLoaded, Show; events Loaded, FailedToLoad(message), Opened, Closed.
-//                   Prints `ad: interstitial shown`; Opened on the next frame, Closed AdNetwork.ShowFrames later.
-//   RewardedVideoAd Load, IsLoaded, Show; events Loaded, FailedToLoad(message), Opened, Started, Rewarded, Closed.
-//                   Prints `ad: rewarded video shown`; Opened and Started on the next frame, then Rewarded and
+//   InterstitialAd  Load, IsLoaded, Show; events Loaded, FailedToLoad(message), Closed.
+//                   Prints `ad: interstitial shown`; Closed AdNetwork.ShowFrames later.
+//   RewardedVideoAd Load, IsLoaded, Show; events Loaded, FailedToLoad(message), Started, Rewarded, Closed.
+//                   Prints `ad: rewarded video shown`; Started on the next frame, then Rewarded and
 //                   Closed AdNetwork.ShowFrames later.
 // Events are raised on Engine.Tick (main thread). A test's own call `AdNetwork.LoadsFail = true;` makes every
 // load of the stand-in ads fail (these, Unity Ads and AppLovin) until set false or Engine.Reset.
@@ -98,7 +98,6 @@ namespace StandInAds
 
     public sealed class InterstitialAd : LoadableAd
     {
-        public event Action Opened;
         public event Action Closed;
 
         public void Show()
@@ -106,14 +105,12 @@ namespace StandInAds
             if (!IsLoaded) return;
             IsLoaded = false;
             Engine.Print("ad: interstitial shown");
-            FrameDelay.After(0, () => { if (Opened != null) Opened(); });
             FrameDelay.After(AdNetwork.ShowFrames, () => { if (Closed != null) Closed(); });
         }
     }
 
     public sealed class RewardedVideoAd : LoadableAd
     {
-        public event Action Opened;
         public event Action Started;
         public event Action Rewarded;
         public event Action Closed;
@@ -123,11 +120,7 @@ namespace StandInAds
             if (!IsLoaded) return;
             IsLoaded = false;
             Engine.Print("ad: rewarded video shown");
-            FrameDelay.After(0, () =>
-            {
-                if (Opened != null) Opened();
-                if (Started != null) Started();
-            });
+            FrameDelay.After(0, () => { if (Started != null) Started(); });
             FrameDelay.After(AdNetwork.ShowFrames, () =>
             {
                 if (Rewarded != null) Rewarded();

@@ -1,5 +1,5 @@
 // Stand-in for the DOTween tween library (DG.Tweening): Tween, Tweener, Sequence, Ease, RotateMode and the
-// callback/getter/setter delegates, as the game calls them (notes/gaps.md B). Written from the game's callers.
+// callback/getter/setter delegates, as the game calls them. Written from the game's callers.
 // Tweens really interpolate their targets over the engine stand-in's frames: every live tween is stepped on
 // Engine.Tick by Time.deltaTime and all are dropped on Engine.Resetting. A tween starts (reads its start value)
 // when its delay is over; a tween whose target object was destroyed stops quietly. Default ease: OutQuad.

@@ -1,5 +1,5 @@
 // Stand-in for the InkPainter asset (Es.InkPainter.InkCanvas, Brush; Es.InkPainter.Effective.TextureMorphing),
-// as the game's blood-paint code calls it (notes/gaps.md C). Plain: nothing is drawn. InkCanvas raises
+// as the game's blood-paint code calls it. Plain: nothing is drawn. InkCanvas raises
 // OnInitializedAfter with itself at its Start; Paint returns true and counts the paint (PaintCount); the
 // Get*Texture calls return blank placeholder textures, one set per material name; TextureMorphing.Lerp does nothing.
 using System;

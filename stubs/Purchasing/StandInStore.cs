@@ -1,15 +1,20 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): Product, PurchaseFailureReason and a small store,
 // StandInStore, that the game's own Purchaser calls. This billing stand-in answers unpaid:
-//   StandInStore.Initialize(productIds, onInitialized)  - completes after InitFrames frames; every id gets a
-//                                                         Product with the placeholder price "$0.99"
+//   StandInStore.Initialize(productIds, onInitialized, onPurchased, onPurchaseFailed)
+//                                                       - completes after InitFrames frames; every id gets a
+//                                                         Product with the placeholder price "$0.99";
+//                                                         onPurchased / onPurchaseFailed take purchases the
+//                                                         store delivers outside a request: it delivers none
 //   StandInStore.IsInitialized, StandInStore.WithId(id) - the Product, or null (unknown id / not initialized)
 //   StandInStore.Purchase(id, onSuccess, onFailure)     - answers after AnswerFrames frames: onFailure with
 //                                                         PaymentDeclined (PurchasingUnavailable before the
 //                                                         store is initialized, ProductUnavailable for an
 //                                                         unknown id, ExistingPurchasePending while another
 //                                                         purchase is unanswered)
-//   StandInStore.RestorePurchases(onFinished)           - answers after AnswerFrames frames with false: nothing
-//                                                         was restored
+//   StandInStore.RestorePurchases(onRestored, onFinished)
+//                                                       - each restored product goes to onRestored, then
+//                                                         onFinished; after AnswerFrames frames it answers
+//                                                         false: nothing was restored
 //   StandInStore.ConfirmPendingPurchase(product)        - accepted, nothing to do
 // Only a test's own call makes a purchase succeed: `StandInStore.NextPurchaseSucceeds = true;` makes the next
 // Purchase call of a known product (store initialized) answer onSuccess; the flag is used up by that call and
@@ -65,7 +70,8 @@ namespace UnityEngine.Purchasing
             };
         }
 
-        public static void Initialize(IEnumerable<string> productIds, Action onInitialized)
+        public static void Initialize(IEnumerable<string> productIds, Action onInitialized,
+            Action<Product> onPurchased, Action<Product, PurchaseFailureReason> onPurchaseFailed)
         {
             List<string> ids = new List<string>(productIds ?? new string[0]);
             int gen = generation;
@@ -111,7 +117,7 @@ namespace UnityEngine.Purchasing
             });
         }
 
-        public static void RestorePurchases(Action<bool> onFinished)
+        public static void RestorePurchases(Action<Product> onRestored, Action<bool> onFinished)
         {
             int gen = generation;
             FrameDelay.After(AnswerFrames, () =>

@@ -18,7 +18,6 @@ namespace UnityEngine
     public struct Touch
     {
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -56,7 +55,7 @@ namespace UnityEngine
             if (down)
             {
                 if (touch.phase == TouchPhase.Ended) down = false;
-                else { touch.phase = TouchPhase.Stationary; touch.deltaPosition = Vector2.zero; }
+                else touch.phase = TouchPhase.Stationary;
             }
             shownThisFrame = false;
             if (waiting.Count > 0) Apply(waiting.Dequeue());
@@ -78,19 +77,16 @@ namespace UnityEngine
                     break;
                 case Kind.Touch:
                     down = true;
-                    touch = new Touch { position = e.pos, deltaPosition = Vector2.zero, phase = TouchPhase.Began };
+                    touch = new Touch { position = e.pos, phase = TouchPhase.Began };
                     break;
                 case Kind.Drag:
                     if (!down || touch.phase == TouchPhase.Ended) { Apply(new Event { kind = Kind.Touch, pos = e.pos }); break; }
-                    Vector2 d = e.pos - touch.position;
-                    touch.deltaPosition = d;
+                    touch.phase = e.pos == touch.position ? TouchPhase.Stationary : TouchPhase.Moved;
                     touch.position = e.pos;
-                    touch.phase = d == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
                     break;
                 case Kind.Release:
                     if (!down || touch.phase == TouchPhase.Ended) break;
                     touch.phase = TouchPhase.Ended;
-                    touch.deltaPosition = Vector2.zero;
                     break;
             }
         }
