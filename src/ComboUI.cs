@@ -19,6 +19,8 @@ namespace QuavoNor
 
         private bool activeUI = false;
 
+        private Tweener slideTween = null;
+
         /// <summary>
         /// 初期化
         /// </summary>
@@ -54,7 +56,8 @@ namespace QuavoNor
             this.activeUI = false;
 
             // The 0.3 s delay keeps the last combo visible briefly before it slides out.
-            this.transform.DOLocalMoveX(this.activePosition.x + this.slideDisablePos, this.slideTime, true).SetDelay(0.3f);
+            if (null != this.slideTween) { this.slideTween.Kill(); }
+            this.slideTween = this.transform.DOLocalMoveX(this.activePosition.x + this.slideDisablePos, this.slideTime, true).SetDelay(0.3f);
         }
 
         /// <summary>
@@ -76,7 +79,9 @@ namespace QuavoNor
 
             this.activeUI = true;
 
-            this.transform.DOLocalMoveX(this.activePosition.x, this.slideTime, true);
+            // A slide-out still waiting on its delay is dropped, so it cannot hide the new combo.
+            if (null != this.slideTween) { this.slideTween.Kill(); }
+            this.slideTween = this.transform.DOLocalMoveX(this.activePosition.x, this.slideTime, true);
         }
 
         /// <summary>

@@ -94,8 +94,9 @@ namespace QuavoNor
 		{
 			int nowIndex = 0;
 
-			// Fills the target from index to its end, reading this array from position 0 onward.
-			for (int i = index,max = array.Length; i < max; ++i) {
+			// Fills the target from index on, reading this array from position 0 onward, until
+			// either array ends.
+			for (int i = index,max = System.Math.Min(array.Length, index + f_cryptValues.Length); i < max; ++i) {
 				array[i] = f_cryptValues[nowIndex++].value;
 			}
 		}

@@ -66,9 +66,9 @@ namespace QuavoNor
 
             // BGM音量変更
             float prevBgmVolume = Sound.Instance.Param.BGMVolume;
-            // BGM fades to 0.6 over one second, then jumps back to the saved volume at the end
-            // even if the fade is still running.
-            DOTween.To(()=> Sound.Instance.Param.BGMVolume , x=>Sound.Instance.Param.BGMVolume = x , BGM_VOLUME, 1f);
+            // BGM fades to 0.6 over one second; at the end the fade is stopped if still running
+            // and the volume jumps back to the saved one.
+            Tweener fade = DOTween.To(()=> Sound.Instance.Param.BGMVolume , x=>Sound.Instance.Param.BGMVolume = x , BGM_VOLUME, 1f);
             
             Sequence seq = DOTween.Sequence();
             seq.Append(rollerObject.transform.DOLocalMoveZ(moveTargetZ, moveTime));
@@ -91,6 +91,7 @@ namespace QuavoNor
             rollerObject.transform.SetLocalEulerAngles(0, 0, 0);
 
             // BGM音量を戻す
+            fade.Kill();
             Sound.Instance.Param.BGMVolume = prevBgmVolume;
 
             actionFlag = false;

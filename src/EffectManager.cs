@@ -101,7 +101,7 @@ namespace QuavoNor
             // A zero or negative delay plays within this call.
             if (delay <= 0f) {
                 var go = this.Play(label, pos, rot, endAction);
-                go.transform.SetLocalScale(scale);
+                if (go) { go.transform.SetLocalScale(scale); }
             } else {
                 StartCoroutine(this.onPlayDelayed(label, pos, scale, rot, endAction, delay));
             }
@@ -120,7 +120,7 @@ namespace QuavoNor
             }
 
             var go = this.Play(label, pos, rot, endAction);
-            go.transform.SetLocalScale(scale);
+            if (go) { go.transform.SetLocalScale(scale); }
         }
         /// <summary>
         /// エフェクト停止する.

@@ -383,9 +383,9 @@ namespace QuavoNor
 			if( PhaseOnceCall() == true ){
 				playAnim( ANIMSTATE_IDLE );
 				moveStartPos = transform.localPosition.z;
-				// Continue pushes the enemy backward by EnemyContinueBack over
+				// Continue pushes the enemy backward by EnemyContinueBack cells over
 				// EnemyContinueBackTime; StartContinue has already moved gridZ by the same count.
-				moveTargetPos = moveStartPos + GameParam.Entity.EnemyContinueBack;
+				moveTargetPos = moveStartPos + GameParam.Entity.EnemyContinueBack * GameParam.Entity.EnemyMoveLength;
 
 			}
 

@@ -637,7 +637,7 @@ namespace QuavoNor
             float left
                 = this.EntryBorderLeft.transform.localPosition.x
                 + (this.EntryBorderLeft.GetComponent<BoxCollider>().size.x / 2)
-                - this.EntryBorderLeft.GetComponent<BoxCollider>().center.x;
+                + this.EntryBorderLeft.GetComponent<BoxCollider>().center.x;
 
             // 配置されている場所の右端の位置（境界線-半径）
             float right

@@ -7,7 +7,7 @@ namespace QuavoNor
 	public class EnemyMaterials : SingletonBaseBehaviour<EnemyMaterials>
 	{
 		/// <summary>
-		/// GetKeys copies into this fixed array, so more than eight cached periods would not fit.
+		/// GetKeys copies into this array, which grows when more than eight periods are cached.
 		/// </summary>
 		const int KEY_ARRAY_SIZE = 8;
 		const int UNUSED_KEY = -1;
@@ -62,6 +62,7 @@ namespace QuavoNor
 		public int[] GetKeys ()
 		{
 			var keys = materials.Keys;
+			if ( keyArray.Length < keys.Count ) keyArray = new int[keys.Count];
 			keys.CopyTo( keyArray, 0 );
 			// Returns the shared array, not a copy; entries past GetKeyCount may be stale.
 			return keyArray;

@@ -116,8 +116,8 @@ namespace QuavoNor
 				.Append( camera.transform.DOShakePosition( 0.6f, 0.4f, 30 ) )
 				.Join( camera.transform.DOShakePosition( 0.7f, 0.08f, 40 ).SetDelay( 0.9f ) )
 				.AppendInterval( 0.4f )
-				.Append( camera.transform.DOMove( startPos, 1f ) )
-				.Join( camera.transform.DORotate( startRot, 1f ) )
+				.Append( camera.transform.DOLocalMove( startPos, 1f ) )
+				.Join( camera.transform.DOLocalRotate( startRot, 1f ) )
 				.AppendCallback( () => completeFlag = true );
 
 			//終了するまで待つ

@@ -651,7 +651,7 @@ namespace QuavoNor
       {
         return;
       }
-      HeaderUI.Instance.SetControlEnable(true);
+      HeaderUI.Instance.SetControlEnable(false);
       resetCombo();
 
       // Using a bomb ends the turn without a shot, then follows the usual boss check and enemy

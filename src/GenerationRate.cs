@@ -44,7 +44,7 @@ namespace QuavoNor
             rateList.Sort((RateData a, RateData b) => { return b.spawnRate - a.spawnRate; });
             rateArray = rateList.ToArray();
 
-            if (rateArray != null)
+            if (rateArray.Length > 0)
             {
                int idx = randomChoose(rateArray);
                resultType = rateArray[idx].type;

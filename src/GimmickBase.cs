@@ -269,10 +269,8 @@ namespace QuavoNor
 		/// </summary>
 		public void GameStart()
 		{
-			// Only items within the main stage length become hittable at game start.
-			if( this.gridZ < BaseScriptableObject<GameParam>.Entity.MainStageLength ){
-				this.hitCol.enabled = true;
-			}
+			// Only items within the main stage length are hittable at game start.
+			this.hitCol.enabled = ( this.gridZ < BaseScriptableObject<GameParam>.Entity.MainStageLength );
 		}
 
 		

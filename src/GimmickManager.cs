@@ -180,7 +180,7 @@ namespace QuavoNor
 					centerH += offsetH;
 
 			//座標設定
-			gmk.transform.SetLocalPosition( centerW + sizeHalf, 0, centerH + sizeHalf );
+			gmk.transform.SetLocalPosition( centerW, 0, centerH );
 			this.gridState[gridIdxX,gridIdxZ] = (int)gmk.gmkType;
 			gmk.gridX = gridIdxX;
 			gmk.gridZ = gridIdxZ;

@@ -176,6 +176,9 @@ namespace QuavoNor
             // Count up start.
             CoinCounter.Instance.SetCoin(
                 this.coinCount, true,this.countUpTime);
+            // Snapshot of the total being counted to; a later AddCoin, even during the fade-in,
+            // makes it differ from coinCount and restarts the count-up.
+            int currentCoin = this.coinCount;
             
             float waitTime = 0f;
             
@@ -185,10 +188,6 @@ namespace QuavoNor
                 this.coinText.text = CoinCounter.Instance.GetCoin().ToString();
                 yield return null;
             }
-
-            // Snapshot of the total being shown; a later AddCoin makes it differ from coinCount
-            // and restarts the count-up.
-            int currentCoin = this.coinCount;
 
             while (true) {
                 this.coinText.text = CoinCounter.Instance.GetCoin().ToString();

@@ -69,6 +69,7 @@ namespace QuavoNor
             {
                 float checkValue = Mathf.Max(0f, value);
                 this.maxValue = checkValue;
+                this.value = Mathf.Min(this.value, this.maxValue);
 
                 // Changing the maximum redraws both bars at once at the current ratio, without any
                 // tween.
@@ -147,7 +148,8 @@ namespace QuavoNor
 
             // Nothing has moved and the canvas was not re-enabled, so the previous position is
             // still valid.
-            if (drawSwitch == prevDrawSwitch		&&
+            if (!this.setupFlag &&
+                drawSwitch == prevDrawSwitch		&&
                 prevPosition == this.Target.transform.position	&&
                 prevCameraPosition == Camera.main.transform.position) {
 
@@ -193,7 +195,10 @@ namespace QuavoNor
             this.backBar.rectTransform.localScale   = scale;
             this.frontBar.rectTransform.localScale  = scale;
 
-            // Drops the reference only; a tween that is already running is not killed here.
+            // A catch-up tween still running would overwrite the new scale.
+            if (null != this.gaugeSequence) {
+                this.gaugeSequence.Kill();
+            }
             this.gaugeSequence = null;
         }
 
@@ -208,6 +213,10 @@ namespace QuavoNor
             float rate               = this.value / this.maxValue;
             this.frontBar.rectTransform.SetLocalScaleX(rate);
             this.backBar.rectTransform.SetLocalScaleX(rate);
+            if (null != this.gaugeSequence) {
+                this.gaugeSequence.Kill();
+                this.gaugeSequence = null;
+            }
 
             this.updateColor();
         }

@@ -46,6 +46,8 @@ namespace QuavoNor
 				sheet = _sheet;
 				break;
 			}
+			// A language without a sheet keeps the text as it is.
+			if( null == sheet )	return ;
 			int listIndex		= messageData.GetEnumNo( labelName );
 			// A FontSize of zero in the sheet means the current font size is kept.
 			bool isChangeFont	= fontSize && ( 0 != sheet.list[listIndex].FontSize );

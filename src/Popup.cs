@@ -222,10 +222,10 @@ namespace QuavoNor
 				// 消灯アニメーション中で操作不能でなければ…
 				if (closeWait == false)
 				{
-					// The back key is routed through the No button, so it only acts on YesNo
-					// dialogs whose No button is active; for OK-only dialogs marked BackKey the
-					// guard in TriggerButton rejects it.
+					// The back key is routed through the No button on YesNo dialogs and the OK
+					// button on OK-only ones; TriggerButton rejects the one the dialog lacks.
 					TriggerButton(ButtonType.No);
+					TriggerButton(ButtonType.OK);
 				}
 
 				return;

@@ -45,6 +45,9 @@ namespace QuavoNor
             // Read the pixels from our camera And Store them in a texture
             screenShot.ReadPixels(new Rect(0, 0, screenShot.width, screenShot.height), 0, 0);
             screenShot.Apply();
+            // The previous capture's texture is released when this one replaces it.
+            if (null != texture) { Destroy(texture); }
+            texture = screenShot;
 
             yield return null;
 

@@ -104,7 +104,7 @@ namespace QuavoNor
         public void SetCurrentTouchPos(Vector2 pos)
         {
             currentPos.x = pos.x;
-            currentPos.y = 0f;
+            currentPos.y = lineUiPosY;
             currentPos.z = pos.y;
             // Points from the current touch back toward the start, against the drag.
             shotRay.direction = startPos - currentPos;

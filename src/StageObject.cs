@@ -146,6 +146,7 @@ public class StageObject : BasePhaseBehaviour {
 
 	// セットアップ.
 	public void Setup() {
+		if(null == floorCleaner) return;
 		floorCleaner.gameObject.SetActive(GlobalData.BloodPaintEnable);
 	}
 

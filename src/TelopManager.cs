@@ -231,6 +231,10 @@ namespace QuavoNor
                 // meets a destroyed object.
                 this.loading[i] = false;
             }
+
+            // Nothing is shown any more, so the next Open is accepted.
+            this.currentType = Type.Undef;
+            this.currentState = State.None;
         }
 
         /// <summary>

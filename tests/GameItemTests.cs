@@ -171,6 +171,8 @@ public class GameItemTests
             Assert.Equal(order[0].BallCount, items.Count(i => i.gmkType == GimmickType.Ball));
             Assert.Contains("sound: game_gimmick_appear", h.Lines);
             Assert.All(items, i => Assert.Equal(Vector3.one, i.transform.localScale));
+            // Each stands in the middle of its grid cell, as a zombie does.
+            Assert.All(items, i => Assert.Equal(new Vector3(i.gridX - 2.5f, 0f, i.gridZ + 0.5f), i.transform.localPosition));
 
             GimmickBall item = All<GimmickBall>().First();
             Vector3 at = item.transform.position;
@@ -193,7 +195,7 @@ public class GameItemTests
     {
         using (var h = Play(p =>
         {
-            ItemEveryTurn(p, GimmickType.Bomb, 8);      // among the first enemies (rows 10 on)
+            ItemEveryTurn(p, GimmickType.Bomb, 9);      // among the first enemies (rows 10 on)
             p.GmkBomb.ExpSize = 5f;                     // a blast reaching 2.5 ...
             p.NormalZombie.BombDamage = 0.5f;           // ... that leaves them standing, with half their HP
         }))
@@ -209,7 +211,7 @@ public class GameItemTests
                 foreach (EnemyBase e in All<EnemyBase>()) hp[e] = e.HP;
                 return false;
             }, 3f));
-            h.Run("wait 0.1");
+            h.Run("wait 0.05");
 
             float range = GameParam.Entity.GmkBomb.ExpSize * 0.5f;
             var inRange = new List<EnemyBase>();
