@@ -85,7 +85,12 @@ public class GameItemTests
         using (var h = Play(p => { EmptyField(p); p.BossEntryTurn = 1; p.BossZombie.HP = 0.5f; }))
         {
             Transform cam = GameCamera.Instance.transform;
-            Vector3 rest = cam.position;
+            // The camera on a rig moved and turned: it goes back to its place and angle all the same.
+            var rig = new GameObject("CameraRig").transform;
+            rig.position = new Vector3(1f, 2f, -3f);
+            rig.eulerAngles = new Vector3(0f, 20f, 0f);
+            cam.SetParent(rig, true);
+            Vector3 rest = cam.position, restForward = cam.forward;
             Shoot(h);
             Assert.True(h.WaitUntil(() => All<EnemyZombieBoss>().Length == 1, 5f));
             EnemyZombieBoss boss = All<EnemyZombieBoss>()[0];
@@ -101,6 +106,7 @@ public class GameItemTests
             Assert.Equal(1f, Sound.Instance.Param.BGMVolume);       // ... and back
             Assert.True(nearest < 11f, "camera flew in to " + nearest);   // 8 up, 6 back from the boss
             Assert.True(Vector3.Distance(rest, cam.position) < 0.01f, "camera back at " + cam.position);
+            Assert.True(Vector3.Distance(restForward, cam.forward) < 0.01f, "camera turned to " + cam.eulerAngles);
             foreach (string sound in new[] { "game_boss_appear", "boss_entry", "game_entry_boss" })
                 Assert.Contains("sound: " + sound, h.Lines);
 
@@ -330,7 +336,8 @@ public class GameItemTests
     [Fact]
     public void ContinueYesPlaysTheVideoThenPushesEnemiesItemsAndStageBackAndPlayGoesOn()
     {
-        using (var h = Play(p => { QuickGameOver(p); p.GmkBall.PeriodEntryCount = p.PeriodTurn; }))
+        // A zombie's cell is two units long: the push back is counted in cells.
+        using (var h = Play(p => { QuickGameOver(p); p.GmkBall.PeriodEntryCount = p.PeriodTurn; p.EnemyMoveLength = 2; }))
         {
             ToContinueOffer(h);
             var enemyZ = All<EnemyBase>().ToDictionary(e => e, e => (e.gridZ, e.transform.position.z));
@@ -342,7 +349,7 @@ public class GameItemTests
             Assert.True(h.WaitFor("ad: rewarded video shown", 2f));
             Assert.True(WaitPhase(h, "PHASE_SHOT", 10f));
             int back = GameParam.Entity.EnemyContinueBack;
-            Assert.All(enemyZ, kv => Assert.Equal((kv.Value.gridZ + back, kv.Value.z + back), (kv.Key.gridZ, kv.Key.transform.position.z)));
+            Assert.All(enemyZ, kv => Assert.Equal((kv.Value.gridZ + back, kv.Value.z + back * 2), (kv.Key.gridZ, kv.Key.transform.position.z)));
             Assert.All(itemZ, kv => Assert.Equal((kv.Value.gridZ + back, kv.Value.z + back), (kv.Key.gridZ, kv.Key.transform.position.z)));
             Assert.Equal(back, floor.localPosition.z);
             // The item grid marks the cells the items stand on now, not the ones they left (the mend).
@@ -413,6 +420,7 @@ public class GameItemTests
         using (var dir = new TempDir())
         {
             string saved;
+            int[] rows = null;
             using (var h = Play(p => p.GmkBall.PeriodEntryCount = p.PeriodTurn, dataDir: dir.Path))
             {
                 for (int turn = 0; turn < 3; turn++)
@@ -427,17 +435,21 @@ public class GameItemTests
                 }
                 saved = PlayField();
                 Assert.NotEmpty(All<GimmickBase>());
+                rows = All<GimmickBase>().Select(i => i.gridZ).ToArray();
                 Assert.Contains(All<EnemyBase>(), e => 0f < e.HP && e.HP < e.MaxHP);
                 Shoot(h);
                 h.Run("wait 0.5");          // leave in mid-volley
             }
-            using (var h = Play(scene: "Menu", dataDir: dir.Path))
+            // The main stage ends at the farthest item: the items from there on are not hittable.
+            using (var h = Play(p => p.MainStageLength = rows.Max(), scene: "Menu", dataDir: dir.Path))
             {
                 Assert.Contains("text Message: Resume the interrupted game?", h.Run("wait 3", "show"));
                 h.Run("click BtnYes");
                 Assert.True(WaitPhase(h, "PHASE_SHOT", 10f));
                 h.Run("wait 0.1");
                 Assert.Equal(saved, PlayField());
+                Assert.Contains(All<GimmickBase>(), i => i.gridZ >= GameParam.Entity.MainStageLength);
+                Assert.All(All<GimmickBase>(), i => Assert.Equal(i.gridZ < GameParam.Entity.MainStageLength, i.GetComponent<Collider>().enabled));
             }
         }
     }

@@ -229,6 +229,22 @@ public class GameTests
             Assert.Equal(kills, counted.Last());
             Assert.True(counted.Count >= 3 && counted.Zip(counted.Skip(1), (a, b) => a < b).All(up => up), string.Join(",", counted));
             Assert.Equal(coins + kills, SavedOnDisk().Coin);
+
+            // A coin dropped while the header is still fading in is counted up too.
+            HeaderUI.Instance.AddCoin(1);
+            h.Run("wait 0.1");
+            HeaderUI.Instance.AddCoin(1);
+            h.Run("wait 2");
+            Assert.Equal((kills + 2).ToString(), CoinText());
+            // A combo that starts again just after a reset slides the combo back in and keeps it there.
+            Transform combo = ComboUI.Instance.transform;
+            float shownX = Field<Vector3>(ComboUI.Instance, "activePosition").x;
+            ComboUI.Instance.AddCombo();
+            h.Run("wait 1");
+            ComboUI.Instance.Reset();
+            ComboUI.Instance.AddCombo();
+            h.Run("wait 1");
+            Assert.Equal(shownX, combo.localPosition.x);
         }
     }
 

@@ -52,6 +52,8 @@ public class TitleTests
             byte[] png = File.ReadAllBytes(path);
             Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 }, png.Take(8).ToArray());
             Assert.Equal("IHDR", System.Text.Encoding.ASCII.GetString(png, 12, 4));
+            // The capture keeps its texture for the caller.
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType<QuavoNor.ScreenCapture>().GetTexture());
         }
     }
 
