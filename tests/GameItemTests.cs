@@ -420,7 +420,7 @@ public class GameItemTests
         using (var dir = new TempDir())
         {
             string saved;
-            int[] rows = null;
+            int farthestItem = 0;
             using (var h = Play(p => p.GmkBall.PeriodEntryCount = p.PeriodTurn, dataDir: dir.Path))
             {
                 for (int turn = 0; turn < 3; turn++)
@@ -435,13 +435,13 @@ public class GameItemTests
                 }
                 saved = PlayField();
                 Assert.NotEmpty(All<GimmickBase>());
-                rows = All<GimmickBase>().Select(i => i.gridZ).ToArray();
+                farthestItem = All<GimmickBase>().Max(i => i.gridZ);
                 Assert.Contains(All<EnemyBase>(), e => 0f < e.HP && e.HP < e.MaxHP);
                 Shoot(h);
                 h.Run("wait 0.5");          // leave in mid-volley
             }
             // The main stage ends at the farthest item: the items from there on are not hittable.
-            using (var h = Play(p => p.MainStageLength = rows.Max(), scene: "Menu", dataDir: dir.Path))
+            using (var h = Play(p => p.MainStageLength = farthestItem, scene: "Menu", dataDir: dir.Path))
             {
                 Assert.Contains("text Message: Resume the interrupted game?", h.Run("wait 3", "show"));
                 h.Run("click BtnYes");
