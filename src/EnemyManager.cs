@@ -114,9 +114,9 @@ namespace QuavoNor
             // This checks only the far edge of the square. The start index is not checked, so a
             // negative gridX or gridZ still throws out of range.
             if (
-                ( enemyGridState.GetLength( 0 ) <= (int)( gridX + size - 1 ) )
+                ( enemyGridState.GetLength( 0 ) <= ( gridX + size - 1 ) )
                 ||
-                ( enemyGridState.GetLength( 1 ) <= (int)( gridZ + size - 1 ) )
+                ( enemyGridState.GetLength( 1 ) <= ( gridZ + size - 1 ) )
             ) {
                 return false;
             }
@@ -177,19 +177,19 @@ namespace QuavoNor
         /// <param name="enemy">対象エネミー</param>
         private void entryHpGauge( EnemyBase enemy )
         {
-            GameObject prefab = null;
+            GameObject gaugeObj = null;
             // The boss gets its own gauge prefab; every other type shares the normal one.
             if (enemy.enemyType != EnemyType.BossZombie)
             {
-                prefab = UiObjectPool.Instance.GetGameObject(hpGaugePrefab.gameObject);
+                gaugeObj = UiObjectPool.Instance.GetGameObject(hpGaugePrefab.gameObject);
             }
             else
             {
-                prefab = UiObjectPool.Instance.GetGameObject(hpGaugeBossPrefab.gameObject);
+                gaugeObj = UiObjectPool.Instance.GetGameObject(hpGaugeBossPrefab.gameObject);
             }
-            prefab.transform.SetLocalScale( 1.0f );
+            gaugeObj.transform.SetLocalScale( 1.0f );
 
-            HpGauge hpGauge = prefab.GetComponent<HpGauge>();
+            HpGauge hpGauge = gaugeObj.GetComponent<HpGauge>();
             hpGauge.Target   = enemy;
             hpGauge.MaxValue = enemy.MaxHP;
             hpGauge.SetValueQuick( enemy.HP );
@@ -331,7 +331,7 @@ namespace QuavoNor
 
             // This is the last x where a square of this size still fits. With width 6 and size 3,
             // x runs 0..3.
-            int enemyNum = this.enemyGridState.GetLength(0) - (size - 1);
+            int xLimit = this.enemyGridState.GetLength(0) - (size - 1);
 
             // Candidates come only from the waiting rows just past EnemyEntryMaxZ, EntryWaitTurn
             // rows deep.
@@ -340,7 +340,7 @@ namespace QuavoNor
 
             for (int z = start; z < limit; z++)
             {
-                for (int x = 0; x < enemyNum; x++)
+                for (int x = 0; x < xLimit; x++)
                 {
                     // This quick test of the corner cell skips the full square scan for cells
                     // already taken.
@@ -478,8 +478,8 @@ namespace QuavoNor
 
             // This is the starting stop row passed to Setup as activePosIndex. The int overload of
             // Random.Range leaves out the upper bound, so the +1 lets EnemyEntryMaxZ be chosen.
-            int type = UnityEngine.Random.Range( GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1 );
-            EnemyBase enemy = addEnemy( EnemyType.GoldZombie, period, type );
+            int activePosIndex = UnityEngine.Random.Range( GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1 );
+            EnemyBase enemy = addEnemy( EnemyType.GoldZombie, period, activePosIndex );
             if( enemy == null ) {
                 return false;
             }
@@ -518,7 +518,7 @@ namespace QuavoNor
             int posZ = 0;
 
             //静止位置初期値
-            int type = UnityEngine.Random.Range(GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1);
+            int activePosIndex = UnityEngine.Random.Range(GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1);
 
             int realCount = 0;
             for (int i = 0; i < entryCount; i++)
@@ -531,7 +531,7 @@ namespace QuavoNor
                     break;
                 }
 
-                EnemyBase enemy = addEnemy(EnemyType.MiddleZombie, period, type);
+                EnemyBase enemy = addEnemy(EnemyType.MiddleZombie, period, activePosIndex);
                 if (!enemy)
                 {
                     continue;
@@ -539,9 +539,9 @@ namespace QuavoNor
 
                 // Stop rows cycle from EnemyEntryLineZ to EnemyEntryMaxZ and wrap, so enemies from
                 // the same turn are spread over different rows.
-                type++;
-                if (GameParam.Entity.EnemyEntryMaxZ < type) {
-                    type = GameParam.Entity.EnemyEntryLineZ;
+                activePosIndex++;
+                if (GameParam.Entity.EnemyEntryMaxZ < activePosIndex) {
+                    activePosIndex = GameParam.Entity.EnemyEntryLineZ;
                 }
 
                 setEnemyGridIndex(enemy, posX, posZ);
@@ -576,7 +576,7 @@ namespace QuavoNor
             int posZ = 0;
 
             //静止位置初期値
-            int type = UnityEngine.Random.Range(GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1);
+            int activePosIndex = UnityEngine.Random.Range(GameParam.Entity.EnemyEntryLineZ, GameParam.Entity.EnemyEntryMaxZ + 1);
             
             int realCount = 0;
             for (int i = 0; i < entryCount; i++)
@@ -587,16 +587,16 @@ namespace QuavoNor
                     break;
                 }
                 
-                EnemyBase enemy = addEnemy(EnemyType.NormalZombie, period, type);
+                EnemyBase enemy = addEnemy(EnemyType.NormalZombie, period, activePosIndex);
                 if (!enemy)
                 {
                     continue;
                 }
 
-                type++;
-                if (GameParam.Entity.EnemyEntryMaxZ < type )
+                activePosIndex++;
+                if (GameParam.Entity.EnemyEntryMaxZ < activePosIndex )
                 {
-                    type = GameParam.Entity.EnemyEntryLineZ;
+                    activePosIndex = GameParam.Entity.EnemyEntryLineZ;
                 }
 
                 setEnemyGridIndex(enemy, posX, posZ);
@@ -673,14 +673,14 @@ namespace QuavoNor
             // This is the number of candidate cells in the waiting rows. The buffers are static
             // and sized only the first time, so a later Setup with a wider stage would overrun
             // them.
-            int idx = stageWidth * GameParam.Entity.EntryWaitTurn;
+            int candidateMax = stageWidth * GameParam.Entity.EntryWaitTurn;
             if (entryEnableIdxX == null)
             {
-                entryEnableIdxX = new int[idx];
+                entryEnableIdxX = new int[candidateMax];
             }
             if (entryEnableIdxZ == null)
             {
-                entryEnableIdxZ = new int[idx];
+                entryEnableIdxZ = new int[candidateMax];
             }
 
             this.enemyEntryValueNormal = GameParam.CalcNormalEnemyEntryValue();

@@ -28,7 +28,7 @@ namespace QuavoNor
 		protected override float getMaxHp ( int period )
 		{
 			GameParam.EnemyParam param = GameParam.GetEnemyParam ( enemyType );
-			return param.HP * BaseScriptableObject<GameParam>.Entity.EnemyUpHpCurveBoss.Evaluate( (float)period );
+			return param.HP * BaseScriptableObject<GameParam>.Entity.EnemyUpHpCurveBoss.Evaluate( period );
 		}
 		protected override void playHitSE ()
 		{
@@ -102,8 +102,8 @@ namespace QuavoNor
 
 			if( null != shadow )
 			{
-				// Added only with a shadow, so the sequence timing differs by 0.25s-free callback
-				// only; the scale tween runs on its own.
+				// Added only with a shadow; the callback starts a 0.25s scale tween that runs on its
+				// own and does not lengthen the sequence.
 				seq.AppendCallback( () => shadow.transform.DOScale( getShadowScale(), 0.25f ) );
 			}
 

@@ -22,11 +22,11 @@ namespace QuavoNor
 			if ( DEAD_ANIM_END <= stateInfo.normalizedTime )
 			{
 				//爆発エフェクトを発生
-				GameObject prefub = SingletonBaseBehaviour<EffectManager>.Instance.Play( EffectLabel.EnemyDead, transform.position );
+				GameObject effect = SingletonBaseBehaviour<EffectManager>.Instance.Play( EffectLabel.EnemyDead, transform.position );
 				// Play may return null, so scaling is skipped then.
-				if ( null != prefub )
+				if ( null != effect )
 				{
-					prefub.transform.SetLocalScale( 2f );
+					effect.transform.SetLocalScale( 2f );
 				}
 				// Set even when no effect object came back, so it is never retried.
 				playedDeadEffect = true;

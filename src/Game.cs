@@ -734,8 +734,8 @@ namespace QuavoNor
       // the +1, e.g. min 2 max 4 picks 2 to 4.
       if (EnemyManager.Instance.GetEnemyCount() == 0)
       {
-        int randomResult = Random.Range(BaseScriptableObject<GameParam>.Entity.EnemyZeroEntryMin, BaseScriptableObject<GameParam>.Entity.EnemyZeroEntryMax + 1);
-        EnemyManager.Instance.QuickEntry(levelManager.PeriodCount, randomResult);
+        int entryCount = Random.Range(BaseScriptableObject<GameParam>.Entity.EnemyZeroEntryMin, BaseScriptableObject<GameParam>.Entity.EnemyZeroEntryMax + 1);
+        EnemyManager.Instance.QuickEntry(levelManager.PeriodCount, entryCount);
       }
       EnemyManager.Instance.Entry(levelManager.PeriodCount, levelManager.TurnCount);
 

@@ -347,13 +347,13 @@ namespace QuavoNor
             // cycle, and the loop bound rounds up. For example, 10/3 gives 3.33 and runs four
             // times.
             float loopCount = (float)gp.PeriodTurn / gp.EntryWaitTurn;
-            float zeroCount = 1.0f / loopCount;
+            float curveStep = 1.0f / loopCount;
 
             for (int i = 0; i < loopCount; i++)
             {
                 // Curve time runs through (0,1] in steps of 1/loopCount. Time 0 is never sampled,
                 // and 1.0 is reached only when the array has room for it.
-                float dat = param.Evaluate(zeroCount * (i + 1));
+                float dat = param.Evaluate(curveStep * (i + 1));
                 ret.Add(dat);
                 // The length cap is checked after every add, so the result never has more than
                 // PeriodTurn values.
@@ -401,12 +401,12 @@ namespace QuavoNor
                 return 0;
             }
             var baseValue = Mathf.FloorToInt(value);
-            var probability = 0;
+            var extra = 0;
             if (Random.value < (value - baseValue))
             {
-                probability = 1;
+                extra = 1;
             }
-            return (baseValue + probability);
+            return (baseValue + extra);
         }//CalcEntryEnemyCount
 
         /// <summary>

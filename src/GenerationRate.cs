@@ -57,9 +57,9 @@ namespace QuavoNor
         {
             // calc sum
             float sum = 0;
-            foreach(var am in array)
+            foreach(var rate in array)
             {
-                sum += am.spawnRate;
+                sum += rate.spawnRate;
             }
 
             float rand = UnityEngine.Random.value * sum;

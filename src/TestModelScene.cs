@@ -36,9 +36,9 @@ namespace QuavoNor
             this.AddNormal.onClick.AddListener(() =>
             {
                 int currentIndex = this.normalList.Count;
-                var bullet = SingletonBaseBehaviour<ObjectPool>.Instance.GetGameObject(this.normalZombiePrefab.gameObject,
+                var zombie = SingletonBaseBehaviour<ObjectPool>.Instance.GetGameObject(this.normalZombiePrefab.gameObject,
                     Vector3.zero, this.normalZombiePrefab.transform.rotation);
-                EnemyBase eb = bullet.GetComponent<EnemyBase>();
+                EnemyBase eb = zombie.GetComponent<EnemyBase>();
                 this.normalList.Add(eb);
 
                 // Eight columns per row. The Nth zombie (from 0) goes to column N % 8, row N / 8 + 1.
@@ -81,15 +81,15 @@ namespace QuavoNor
             //フィールドズレ分
             int gridNumX = 1;
             // With gridNumX fixed at 1 this offset is always 0.
-            float aa = (gridNumX - 1) * GameConfig.GridSize * 0.5f;
+            float fieldOffset = (gridNumX - 1) * GameConfig.GridSize * 0.5f;
             // Puts the left edge of an 8-cell-wide field at x = 0 and offsets by half the enemy
             // size so the enemy sits inside its cell.
             float gridCornerPositionX = GameConfig.GridSize * 8 * -0.5f;
             gridCornerPositionX += enemy.GetSize().x * 0.5f;
-            gridCornerPositionX += aa + gridPositionX;
+            gridCornerPositionX += fieldOffset + gridPositionX;
             float gridCornerPositionZ = enemy.GetSize().z * 0.5f;
 
-            gridCornerPositionZ += aa + gridPositionZ;
+            gridCornerPositionZ += fieldOffset + gridPositionZ;
 
             enemy.transform.SetLocalPosition(gridCornerPositionX, 0, gridCornerPositionZ);
             enemy.gridX = gridIdxX;
