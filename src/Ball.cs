@@ -173,20 +173,20 @@ namespace QuavoNor
 		/// <summary>
 		/// 線と線の交差部取得.
 		/// </summary>
-		bool calcCrossLine( Vector3 a1, Vector3 p2, Vector3 b1, Vector3 b2, out Vector3 cross )
+		bool calcCrossLine( Vector3 a1, Vector3 a2, Vector3 b1, Vector3 b2, out Vector3 cross )
 		{
 			cross	= Vector3.zero;
 
 			// Zero denominator means the segments are parallel or degenerate, reported as no
 			// crossing.
-			float	bunbo	= ( p2.x - a1.x ) * ( b2.z - b1.z ) - ( p2.z - a1.z ) * ( b2.x - b1.x );
+			float	bunbo	= ( a2.x - a1.x ) * ( b2.z - b1.z ) - ( a2.z - a1.z ) * ( b2.x - b1.x );
 
 			if( bunbo == 0f )
 			{ return false; }
 
 			Vector3	vec_ab	= b1 - a1;
 			float	r		= ( ( b2.z - b1.z ) * vec_ab.x - ( b2.x - b1.x ) * vec_ab.z ) / bunbo;
-			float	s		= ( ( p2.z - a1.z ) * vec_ab.x - ( p2.x - a1.x ) * vec_ab.z ) / bunbo;
+			float	s		= ( ( a2.z - a1.z ) * vec_ab.x - ( a2.x - a1.x ) * vec_ab.z ) / bunbo;
 
 			// r and s must both lie in 0..1 so the crossing falls on both segments, not their
 			// extensions.
@@ -196,7 +196,7 @@ namespace QuavoNor
 			if( s < 0f || 1f < s )
 			{ return false; }
 
-			cross	= a1 + ( r * ( p2 - a1 ) );
+			cross	= a1 + ( r * ( a2 - a1 ) );
 
 			return true;
 		}

@@ -310,8 +310,8 @@ namespace QuavoNor
             // Half the ball size lifts the ball so it rests on the floor at y = 0.
             pos.y = GameParam.GetBallSize(laser) * 0.5f;
             pos.z = ballShotPosZ;
-            // The rotation always comes from ballPrefab, even for lasers; line 297 then sets the
-            // final angles.
+            // The rotation always comes from ballPrefab, even for lasers; localEulerAngles below then
+            // sets the final angles.
             GameObject obj = ObjectPool.Instance.GetGameObject((laser ? laserPrefab : ballPrefab) , pos, ballPrefab.transform.rotation);
 
             float scale = GameParam.GetBallSize(laser);
@@ -342,9 +342,9 @@ namespace QuavoNor
             bool laserFlag = ball.IsLaser();
             // The child starts where the parent is and leaves at GmkBall.ShotDegree off the
             // parent's velocity, turned back toward the centre.
-            Ball chileBall = addBall(laserFlag);
+            Ball childBall = addBall(laserFlag);
             Vector3 v = ball.GetVelocity();
-            chileBall.transform.localPosition = ball.transform.localPosition;
+            childBall.transform.localPosition = ball.transform.localPosition;
 
             float degree = BaseScriptableObject<GameParam>.Entity.GmkBall.ShotDegree;
             // With v.x of exactly zero the angle is not flipped.
@@ -354,9 +354,9 @@ namespace QuavoNor
             }
             Vector3 shootVec = Quaternion.Euler(0f, degree, 0f) * v;
 
-            chileBall.Shoot(shootVec, laserFlag);
+            childBall.Shoot(shootVec, laserFlag);
 
-            return chileBall;
+            return childBall;
         }
 
         /// <summary>

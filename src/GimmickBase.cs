@@ -171,16 +171,16 @@ namespace QuavoNor
 			float	elapseRatio = this.GetPhaseTimer() / BaseScriptableObject<GameParam>.Entity.EnemyContinueBackTime;
 
 			//移動座標を設定
-			float	nextX = Mathf.Lerp( this.moveStartPos, this.moveTargetPos, elapseRatio );
+			float	nextZ = Mathf.Lerp( this.moveStartPos, this.moveTargetPos, elapseRatio );
 			//終了タイミングなら、最終地点に
 
 			if( 1.0f <= elapseRatio ){
 				// Lerp clamps, but snapping here also guarantees the exact target after overshoot.
-				nextX = this.moveTargetPos;
+				nextZ = this.moveTargetPos;
 			}
 
 			//値を設定
-			this.transform.SetLocalPositionZ( nextX );
+			this.transform.SetLocalPositionZ( nextZ );
 
 			//移動中なら終了
 			if( elapseRatio < 1.0f ){
