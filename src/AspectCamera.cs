@@ -73,10 +73,10 @@ namespace QuavoNor
         /// <returns>The change aspect.</returns>
         bool isChangeAspect()
         {
-            var def = this.myCamera.aspect - this.aspectRate;
+            var diff = this.myCamera.aspect - this.aspectRate;
 
             // Differences under marginAspectRate (0.01 by default) are ignored.
-            if (Mathf.Abs(def) < this.marginAspectRate) {
+            if (Mathf.Abs(diff) < this.marginAspectRate) {
                 return false;
             }
 

@@ -28,7 +28,7 @@ namespace QuavoNor
             Sound.VOICELabel.enemy_zombie_f,
         };
         int[] playSounds;
-        int[] tempAllay;
+        int[] tempArray;
 
         int enemyCount;
         float entryTimer;
@@ -41,13 +41,13 @@ namespace QuavoNor
             // One slot fewer than the voices: each round leaves out the voice heard last, so no
             // voice plays twice in a row.
             playSounds = new int[soundList.Length - 1];
-            tempAllay = new int[soundList.Length - 1];
+            tempArray = new int[soundList.Length - 1];
             for (int i = 0; i < playSounds.Length; ++i)
             {
                 playSounds[i] = i;
             }
 
-            Util.ShuffleArray<int>(playSounds, tempAllay);
+            Util.ShuffleArray<int>(playSounds, tempArray);
 
             playIndex = 0;
         }
@@ -84,7 +84,7 @@ namespace QuavoNor
                 ++index;
             }
 
-            Util.ShuffleArray<int>(playSounds, tempAllay);
+            Util.ShuffleArray<int>(playSounds, tempArray);
         }
 
         float calcVolume()
@@ -97,8 +97,7 @@ namespace QuavoNor
             // Only below maxSoundEnemy: volume goes from volumeMin up to 1, plus a random bit that
             // can go over 1.
             float p = Mathf.Clamp01((float)enemyCount / (float)maxSoundEnemy);
-            float t = p;
-            float volume = Mathf.Lerp(volumeMin, 1f, t);
+            float volume = Mathf.Lerp(volumeMin, 1f, p);
             float rand = valumeRand * Random.value;
 
             return volume + rand;
@@ -135,10 +134,9 @@ namespace QuavoNor
         float calcNextWaitTime()
         {
             float p = Mathf.Clamp01((float)enemyCount / (float)maxSoundEnemy);
-            float t = p;
             // More enemies shorten the gap, from waitTimeMax at none down to waitTimeMin at
             // maxSoundEnemy or more.
-            float waitTime = Mathf.Lerp(waitTimeMax, waitTimeMin, t);
+            float waitTime = Mathf.Lerp(waitTimeMax, waitTimeMin, p);
             float rand = waitTimeRand * Random.value;
 
             return waitTime + rand;

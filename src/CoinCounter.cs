@@ -56,7 +56,7 @@ namespace QuavoNor
             // endCount 990 and addCoin 20, only 9 is added.
             if (BaseScriptableObject<GameParam>.Entity.MaxCoin <= this.endCount + addCoin)
             {
-                addValue = (int)BaseScriptableObject<GameParam>.Entity.MaxCoin - this.endCount;
+                addValue = BaseScriptableObject<GameParam>.Entity.MaxCoin - this.endCount;
             }
 
             this.Add(addValue, 0.5f);
@@ -73,7 +73,7 @@ namespace QuavoNor
             // Clamped to MaxCoin; values below zero are not checked.
             if (BaseScriptableObject<GameParam>.Entity.MaxCoin < coin)
             {
-                coin = (int)BaseScriptableObject<GameParam>.Entity.MaxCoin;
+                coin = BaseScriptableObject<GameParam>.Entity.MaxCoin;
             }
 
             if (anim)

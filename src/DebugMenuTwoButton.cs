@@ -65,9 +65,9 @@ namespace QuavoNor
                 return;
             }
 
-			var firstWait = this.dmItem.ItemData.TwoButton.FirstRepeatWait;
+			var firstRepeatWait = this.dmItem.ItemData.TwoButton.FirstRepeatWait;
 			var repeatWait = this.dmItem.ItemData.TwoButton.RepeatWait;
-			var nextWait = this.firstWait ? firstWait : repeatWait;
+			var nextWait = this.firstWait ? firstRepeatWait : repeatWait;
 
 			// Fires on the press frame, then after FirstRepeatWait and every RepeatWait. With 0.4
 			// and 0.15, a 1 s hold fires near 0, 0.4, 0.55, 0.7, 0.85 and 1.0 s.

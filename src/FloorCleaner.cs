@@ -134,8 +134,8 @@ namespace QuavoNor
 					isCleaning = false;
 				}
 
-				float tmpTimer = clearTime - timer;
-				float value = (tmpTimer / clearTime);
+				float elapsed = clearTime - timer;
+				float value = (elapsed / clearTime);
 				// Squared progress starts slowly: halfway through clearTime gives 0.25 times
 				// clearPaintParam.
 				value *= value;	// 指数関数的に2乗でパラメータを求める

@@ -45,14 +45,14 @@ namespace QuavoNor
         {
             get { return this.value;  }
             set {
-                // Clamped to the range [0, maxValue]. additional is old minus new, so it is
+                // Clamped to the range [0, maxValue]. decrease is old minus new, so it is
                 // positive when HP drops.
                 float checkValue = Mathf.Max(0f, Mathf.Min(value, this.maxValue));
-                float additional = this.value - checkValue;
+                float decrease = this.value - checkValue;
                 this.value = checkValue;
-                // The sign of additional chooses which bar jumps at once and which one follows
+                // The sign of decrease chooses which bar jumps at once and which one follows
                 // with a tween.
-                this.changedValue(additional);
+                this.changedValue(decrease);
             }
         }
 
@@ -260,16 +260,16 @@ namespace QuavoNor
                 return;
             }
 
-            float value = this.Value / this.MaxValue;
+            float rate = this.Value / this.MaxValue;
 
             // Color bands by HP ratio: above BorderDamaged it is fine, above BorderDanger it is
             // damaged, otherwise danger.
-            if (GraphicsParam.Entity.BorderDamaged < value)
+            if (GraphicsParam.Entity.BorderDamaged < rate)
             {
                 this.frontBar.color = GraphicsParam.Entity.ColorFine;
                 this.backBar.color = GraphicsParam.Entity.BackColorFine;
             }
-            else if (GraphicsParam.Entity.BorderDanger < value)
+            else if (GraphicsParam.Entity.BorderDanger < rate)
             {
                 this.frontBar.color = GraphicsParam.Entity.ColorDamaged;
                 this.backBar.color = GraphicsParam.Entity.BackColorDamaged;
@@ -284,13 +284,13 @@ namespace QuavoNor
         /// <summary>
         /// When changed value.
         /// </summary>
-        /// <param name="additional">Additional value.</param>
-        private void changedValue(float additional)
+        /// <param name="decrease">Old value minus new value.</param>
+        private void changedValue(float decrease)
         {
-            if (additional > 0f) {
-                this.gainedValue(additional);
-            } else if (0f > additional) {
-                this.reducedValue(-additional);
+            if (decrease > 0f) {
+                this.reducedValue(decrease);
+            } else if (0f > decrease) {
+                this.gainedValue(-decrease);
             }
 
             this.updateColor();
@@ -299,19 +299,18 @@ namespace QuavoNor
         /// <summary>
         /// When decrement value event.
         /// </summary>
-        /// <param name="increment">Value increment.</param>
-        private void gainedValue(float increment)
+        /// <param name="decrement">Value decrement.</param>
+        private void reducedValue(float decrement)
         {
-            // A ratio going up (an HP drop, given how Value computes additional) moves the front
-            // bar first and the back bar then follows.
+            // An HP drop moves the front bar first and the back bar then follows.
             this.animateBar(this.value / this.maxValue, this.frontBar, this.backBar);
         }
 
         /// <summary>
-        /// When decrement value event.
+        /// When increment value event.
         /// </summary>
-        /// <param name="decrement">Value decrement.</param>
-        private void reducedValue(float decrement)
+        /// <param name="increment">Value increment.</param>
+        private void gainedValue(float increment)
         {
             // Here the back bar jumps to the new ratio and the front bar catches up.
             this.animateBar(this.value / this.maxValue, this.backBar, this.frontBar);

@@ -56,7 +56,7 @@ namespace QuavoNor
                 this.itemButtons[i].TglButton.onValueChanged.RemoveAllListeners();
                 // The index is copied so that each listener keeps its own value, not the shared
                 // loop variable.
-                int tmp = i;
+                int index = i;
                 this.itemButtons[i].TglButton.onValueChanged.AddListener((value) => {
                     if (SingletonBaseBehaviour<Sound>.Instance) {
                         SingletonBaseBehaviour<Sound>.Instance.PlaySE(
@@ -65,7 +65,7 @@ namespace QuavoNor
                                 : Sound.SELabel.sys_select_off);
                     }
 
-                    this.applyItemState(tmp);
+                    this.applyItemState(index);
                 });
             }
         }

@@ -67,11 +67,11 @@ namespace QuavoNor
 		/// <summary>
 		/// アスペクト比変わったのチェック.
 		/// </summary>
-		/// <returns><c>true</c>, if change aspect was ised, <c>false</c> otherwise.</returns>
-		private bool isChangeAspect()
+		/// <returns><c>true</c>, if the aspect is unchanged, <c>false</c> otherwise.</returns>
+		private bool isSameAspect()
 		{
-			float aspectRate	= rectTransform.rect.width / rectTransform.rect.height;
-			return aspectRate == this.aspectRate;
+			float currentAspectRate	= rectTransform.rect.width / rectTransform.rect.height;
+			return currentAspectRate == this.aspectRate;
 		}
 
 		/// <summary>
@@ -79,7 +79,7 @@ namespace QuavoNor
 		/// </summary>
 		public override void OnUpdate()
 		{
-			if( isChangeAspect() )	return ;
+			if( isSameAspect() )	return ;
 			aspectRate = rectTransform.rect.width / rectTransform.rect.height;
 			updateAspect();
 		}

@@ -41,7 +41,7 @@ namespace QuavoNor
         private Color MinusColor = Color.red;
 
         /// <summary>
-        /// The ANIM_STATE_* values and both store links are never read in this class.
+        /// The ANIM_STATE_* values and STORE_ID_IOS are never read in this class.
         /// </summary>
         private const int ANIM_STATE_IDLE = 0;
         private const int ANIM_STATE_IN = 1;
@@ -461,7 +461,7 @@ namespace QuavoNor
             contentsAnimator.gameObject.SetActive(true);
             startUI();
             // Buttons stay off until the intro animation reaches Idle. OnRecieveStateEnter turns
-            // them back on, and line 434 routes those state events here.
+            // them back on, and the SetTarget call below routes those state events here.
             setMenuControlEnable(false);
 
             CommonAnimationState.SetTarget(contentsAnimator, this.gameObject);
@@ -498,7 +498,7 @@ namespace QuavoNor
         }//isGetLoginBonus
         /// <summary>
         /// The closed store window also returns here, so this check runs again after the store. The
-        /// date stamped at line 473 stops a second bonus on the same day.
+        /// date stamped by SetData_BeforeDate stops a second bonus on the same day.
         /// </summary>
         private void phaseBonus()
         {

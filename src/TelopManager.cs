@@ -111,7 +111,7 @@ namespace QuavoNor
                 if (this.isWaitTelop[(int)this.currentType])
                 {
                     Animator anim = this.telopObjects[(int)this.currentType].GetComponent<Animator>();
-                    anim.SetInteger(TelopManager.AnimParamaterName, 0);
+                    anim.SetInteger(TelopManager.AnimParamaterName, ANIMSTATE_HIDE);
                 }
 
                 //演出終わったテロップを非表示状態にする.
@@ -174,7 +174,7 @@ namespace QuavoNor
 
             //生成
             this.telopObjects[telopIndex] = Instantiate(loadRequest.asset, parent.transform) as GameObject;
-            this.telopObjects[telopIndex].gameObject.transform.localPosition = Vector3.zero;
+            this.telopObjects[telopIndex].transform.localPosition = Vector3.zero;
 
             Animator telopAnimator = this.telopObjects[telopIndex].GetComponent<Animator>();
             this.telopModule[telopIndex] = this.telopObjects[telopIndex].GetComponent<TelopModuleBase>();
@@ -201,9 +201,9 @@ namespace QuavoNor
 		public bool IsLoading()
         {
             // True while any telop is still loading; false for an empty list.
-            foreach (bool flag in this.loading)
+            foreach (bool isLoading in this.loading)
             {
-                if (flag)
+                if (isLoading)
                 {
                     return true;
                 }

@@ -48,7 +48,7 @@ namespace QuavoNor
 
             // Made only when no instance is free. The name gets a zero-padded index, so the fourth
             // instance ends in (003).
-            result = UnityEngine.Object.Instantiate(prefab, position, rotation) as GameObject;
+            result = UnityEngine.Object.Instantiate(prefab, position, rotation);
             result.name = prefab.name + "(" + string.Format("{0:D3}", objects.Count) + ")";
             // Instances are parented under the pool object.
             result.transform.SetParent(transform);

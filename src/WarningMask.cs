@@ -55,7 +55,7 @@ namespace QuavoNor
                 if (timer <= 0f)
                 {
                     Sound.Instance.PlaySE(Sound.SELabel.game_warning);
-                    ++timer;
+                    timer += WARNING_SE_WAIT;
                 }
                 timer -= Util.DeltaTime;
                 yield return null;
