@@ -73,12 +73,12 @@ public class Host
         SceneManager.LoadScene(firstScene, LoadSceneMode.Additive);
     }
 
-    /// <summary>Runs one typed command; false once the player has quit.</summary>
-    public bool Run(string command)
+    /// <summary>Runs one typed command; nothing once the player has quit.</summary>
+    public void Run(string command)
     {
-        if (HasQuit) return false;
+        if (HasQuit) return;
         string line = command.Trim();
-        if (line.Length == 0 || line.StartsWith("#")) return true;
+        if (line.Length == 0 || line.StartsWith("#")) return;
         Engine.Print("> " + line);
         string[] parts = line.Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
         string verb = parts[0].ToLowerInvariant();
@@ -113,7 +113,6 @@ public class Host
             // The engine logs a script's exception and goes on; so does the player.
             Engine.Print("exception: " + e);
         }
-        return !HasQuit;
     }
 
     /// <summary>Runs frames for the given seconds (60 a second), stopping early if the game quits.</summary>
